@@ -1,0 +1,19 @@
+namespace Velvirex.Dictionary.Constant
+{
+    public class weLinkHTTPConstant
+    {
+        /// <summary>
+        /// 线上环境
+        /// </summary>
+        public static readonly string BASE_URL = "https://api.devicecatalog.example/service/";
+        /// <summary>
+        /// Added after BASE_URL, which ends with '/', so no separator is needed between them.
+        /// </summary>
+        public static readonly string URL_REQUEST_RESOURCE = "appliance/pcconnect/phone/list";
+        /// <summary>
+        /// Folder name and file name for the phone list JSON.
+        /// </summary>
+        public static readonly string PhonelistJsonDirname = "DevicePreview";
+        public static readonly string PhonelistJsonName = "phonelist.json";
+    }
+}
