@@ -1,3 +1,5 @@
+using System.Runtime.InteropServices;
+
 /// <summary>
 /// Delegate types that native code invokes. Their signatures must match the native callback
 /// signatures exactly, or arguments arrive garbled.
@@ -53,3 +55,41 @@ public delegate void OnRequestResetScreenCallback();
 public delegate void OnRequestRotateScreenCallback(int id, int orientation);
 
 public delegate void OnRequestToggleScreenCallback(int id, int status, int reason);
+
+public delegate void OnResetScreenCallback(int result, long ctx);
+
+public delegate void OnResumeScreenCallback(int result, long ctx);
+
+public delegate void OnRotateScreenCallback(int id, int orientation, int rotationWindow);
+
+public delegate void OnRotationScreenCallback(int result, long ctx);
+
+public delegate void OnRunningContentChangedCallback(int port, string appName, string packageName, string iconBase64, [MarshalAs(UnmanagedType.U1)] bool canReparent, int appType);
+
+public delegate void OnSceneChangeCallback(int id, int scene);
+
+public delegate void OnScreenDisconnectListener(long id);
+
+public delegate void OnScreenExtendModeChangeListener([MarshalAs(UnmanagedType.U1)] bool isExtendMode);
+
+public delegate void OnSendFailCallback(string path, int reason);
+
+public delegate void OnSendFileFinishCallback();
+
+public delegate void OnSendFileProgressCallback(string name, int progress, int type);
+
+public delegate void OnSendSingleSuccessCallback(string path, int type);
+
+public delegate void OnStopPlayCallback(int port);
+
+public delegate void OnTccpConnectFailCallback();
+
+public delegate void OnTccpConnectSuccessCallback();
+
+public delegate void OnTearDownCallback();
+
+public delegate void OnToggleDisplayStatusCallback(int reason, int displayId, int isPause);
+
+public delegate void OnVideoConfigChangeCallback(int wPort, int width, int height);
+
+public delegate void OnVideoPreviewCallback(short port, short eventPort, short width, short height, short type, short rotation, string extra, short currentNavMode);

@@ -1,5 +1,8 @@
 using System;
 using System.Runtime.InteropServices;
+using msclr.interop;
+
+namespace ObreRen.CsharpInterop;
 
 /// <summary>
 /// Wraps the native casting manager and its listener. Preview methods take the handle returned by
@@ -49,6 +52,15 @@ public class TccpLib : IDisposable
     private OnRequestToggleScreenCallback onRequestToggleScreenCallback;
     private OnRequestRotateScreenCallback onRequestRotateScreenCallback;
     private OnSceneChangeCallback onSceneChangeCallback;
+
+    public unsafe TccpLib()
+    {
+        tccpInstance = Module.CreateTccpManager();
+        tccpListener = (ITccpListener*)Module.CreateTccpListenerProxy();
+        Module.RegisterTccpListener(tccpInstance, tccpListener);
+        // Keeps this instance alive until the native registration call has returned.
+        GC.KeepAlive(this);
+    }
 
     /// <summary>
     /// Frees nothing. The native manager and listener pointers are left as they are.
@@ -149,6 +161,233 @@ public class TccpLib : IDisposable
     {
         Module.UnRegisterMouseListener((void*)lpHandle);
         GC.KeepAlive(this);
+    }
+
+    public unsafe void SendHomeKeyEventProxy(IntPtr lpHandle)
+    {
+        Module.SendHomeKeyEvent((void*)lpHandle);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void SendBackKeyEventProxy(IntPtr lpHandle)
+    {
+        Module.SendBackKeyEvent((void*)lpHandle);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void SendAppSwitchKeyEventProxy(IntPtr lpHandle)
+    {
+        Module.SendAppSwitchKeyEvent((void*)lpHandle);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void RotateScreenRotation0Proxy(IntPtr lpHandle)
+    {
+        Module.RotateScreenRotation0((void*)lpHandle);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void RotateScreenRotation90Proxy(IntPtr lpHandle)
+    {
+        Module.RotateScreenRotation90((void*)lpHandle);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void RotateScreenRotation180Proxy(IntPtr lpHandle)
+    {
+        Module.RotateScreenRotation180((void*)lpHandle);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void RotateScreenRotation270Proxy(IntPtr lpHandle)
+    {
+        Module.RotateScreenRotation270((void*)lpHandle);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void ConnectProxy(string ip, ushort port)
+    {
+        using (marshal_context ctx = new marshal_context())
+        {
+            Module.Connect(tccpInstance, NativeString(ctx, ip), port);
+        }
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void DisConnectProxy()
+    {
+        Module.DisConnect(tccpInstance);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void TearDownProxy()
+    {
+        Module.TearDown(tccpInstance);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void OpenMsgNotifyProxy(uint dwId, uint dwMode)
+    {
+        Module.OpenMsgNotify(tccpInstance, dwId, dwMode);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void RotateScreenProxy(ushort wId, int nDir)
+    {
+        Module.RotateScreen(tccpInstance, wId, nDir);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void NotifyStreamClosedProxy(uint dwPort)
+    {
+        Module.NotifyStreamClosed(tccpInstance, dwPort);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void SetFpsProxy(uint port, uint fps)
+    {
+        Module.SetFps(tccpInstance, port, fps);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void SetLogPathProxy(string lpLogPath)
+    {
+        using (marshal_context ctx = new marshal_context())
+        {
+            Module.SetLogPath(tccpInstance, NativeString(ctx, lpLogPath));
+        }
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void ReparentContentProxy(uint mode, uint fromPort, uint toPort)
+    {
+        Module.ReparentContent(tccpInstance, mode, fromPort, toPort);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void RequestStorageSizeProxy()
+    {
+        Module.RequestStorageSize(tccpInstance);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void DownloadFileProxy(string uri, string name, string format, int type, string packageName, string savePath, string id)
+    {
+        using (marshal_context ctx = new marshal_context())
+        {
+            Module.DownloadFile(tccpInstance, NativeString(ctx, uri), NativeString(ctx, name), NativeString(ctx, format), type, NativeString(ctx, packageName), NativeString(ctx, savePath), NativeString(ctx, id));
+        }
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void CancelFileTransferProxy()
+    {
+        Module.CancelFileTransfer(tccpInstance);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void SetFileTransferConfigProxy(string keepFilePath, int isCheck, int algorithmType, int delay)
+    {
+        using (marshal_context ctx = new marshal_context())
+        {
+            Module.SetFileTransferConfig(tccpInstance, NativeString(ctx, keepFilePath), isCheck, algorithmType, delay);
+        }
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void SendFileProxy(string path, uint videoPort, uint type, string id)
+    {
+        using (marshal_context ctx = new marshal_context())
+        {
+            Module.SendFile(tccpInstance, NativeString(ctx, path), videoPort, type, NativeString(ctx, id));
+        }
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void ReceiveFileProxy(int isReceive, int transportMode, string path, string keepPath, string packageName, string id)
+    {
+        using (marshal_context ctx = new marshal_context())
+        {
+            Module.ReceiveFile(tccpInstance, isReceive, transportMode, NativeString(ctx, path), NativeString(ctx, keepPath), NativeString(ctx, packageName), NativeString(ctx, id));
+        }
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void SetClipboardContentProxy(string content)
+    {
+        using (marshal_context ctx = new marshal_context())
+        {
+            Module.SetClipboardContent(tccpInstance, NativeString(ctx, content));
+        }
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void OpenAPProxy(string tag)
+    {
+        using (marshal_context ctx = new marshal_context())
+        {
+            Module.OpenAP(tccpInstance, NativeString(ctx, tag));
+        }
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void CloseAPProxy()
+    {
+        Module.CloseAP(tccpInstance);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void OpenMainScreenProxy()
+    {
+        Module.OpenMainScreen(tccpInstance);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void QueryApInfoProxy()
+    {
+        Module.QueryApInfo(tccpInstance);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void Test()
+    {
+        Module.Test(tccpInstance);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void ConfirmFileTaskProxy(string fileInfoJson, int responseCode)
+    {
+        using (marshal_context ctx = new marshal_context())
+        {
+            Module.ConfirmFileTask(tccpInstance, NativeString(ctx, fileInfoJson), responseCode);
+        }
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void SendShortcutTypeProxy(uint type, uint videoPort)
+    {
+        Module.SendShortcutType(tccpInstance, type, videoPort);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void SendBackupMsgProxy(string msg)
+    {
+        using (marshal_context ctx = new marshal_context())
+        {
+            Module.SendBackupMsg(tccpInstance, NativeString(ctx, msg));
+        }
+        GC.KeepAlive(this);
+    }
+
+    /// <summary>
+    /// Copies s into a UTF-16 buffer for native code. The buffer lives until ctx is disposed, so
+    /// the native side must copy it if it keeps the string after the call.
+    /// </summary>
+    private static unsafe char* NativeString(marshal_context ctx, string s)
+    {
+        char* p;
+        ctx._clean_up_list.AddLast(new UnicodeStringMarshaler(&p, s));
+        return p;
     }
 
     /// <summary>
