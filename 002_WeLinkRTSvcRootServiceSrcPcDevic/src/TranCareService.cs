@@ -31,6 +31,7 @@ namespace WeLinkRTSvc.RootServiceSrc.PcDeviceActive
             string baseUrl = isDebug
                 ? "https://care-debug.example"
                 : "https://care.example";
+            baseUrl = System.Configuration.ConfigurationManager.AppSettings["CareServerBaseUrl"] ?? baseUrl;
 
             _configRequestUrl = baseUrl + "/iccs-distribute/client/config-pull";
             _telemetryReportUrl = baseUrl + "/bigdata/data-buried-point";

@@ -4,10 +4,23 @@ using Windows.Foundation;
 
 namespace Windows.Devices.Bluetooth
 {
+    public enum BluetoothError
+    {
+        Success = 0, RadioNotAvailable = 1, ResourceInUse = 2, DeviceNotConnected = 3, OtherError = 4,
+        DisabledByPolicy = 5, NotSupported = 6, DisabledByUser = 7, ConsentRequired = 8, TransportNotSupported = 9,
+    }
+
     public sealed class BluetoothAdapter
     {
         public ulong BluetoothAddress { get; private set; }
 
         public static IAsyncOperation<BluetoothAdapter> GetDefaultAsync() => AsyncInfo.FromResult<BluetoothAdapter>(null);
+    }
+
+    public sealed class BluetoothDeviceId
+    {
+        private BluetoothDeviceId(string id) { Id = id; }
+
+        public string Id { get; }
     }
 }

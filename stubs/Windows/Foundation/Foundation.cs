@@ -8,6 +8,24 @@ namespace Windows.Foundation
 {
     public delegate void TypedEventHandler<TSender, TResult>(TSender sender, TResult args);
 
+    public delegate void DeferralCompletedHandler();
+
+    public sealed class Deferral : IDisposable
+    {
+        private DeferralCompletedHandler handler;
+
+        public Deferral(DeferralCompletedHandler handler) { this.handler = handler; }
+
+        public void Complete()
+        {
+            DeferralCompletedHandler completed = handler;
+            handler = null;
+            completed?.Invoke();
+        }
+
+        public void Dispose() => Complete();
+    }
+
     public interface IAsyncAction
     {
         Task AsTask();
@@ -36,6 +54,21 @@ namespace Windows.Foundation
             private readonly Task task;
             public Action(Task task) { this.task = task; }
             public Task AsTask() => task;
+        }
+    }
+
+    // Raises an object's events one after another on the thread pool, as WinRT does.
+    internal sealed class EventQueue
+    {
+        private readonly object gate = new object();
+        private Task last = Task.FromResult(true);
+
+        public void Post(System.Action raise)
+        {
+            lock (gate)
+            {
+                last = last.ContinueWith(_ => raise(), TaskScheduler.Default);
+            }
         }
     }
 }

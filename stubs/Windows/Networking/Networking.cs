@@ -1,5 +1,36 @@
-// Stand-in for Windows.Networking (host names, connectivity): the WinRT host is not here.
+// Stand-in for Windows.Networking (host names, endpoint pairs, connectivity, proximity): the WinRT
+// host is not here.
 using System;
+
+namespace Windows.Networking
+{
+    public sealed class HostName
+    {
+        public HostName(string hostName) { RawName = hostName; }
+
+        public string RawName { get; }
+        public string DisplayName => RawName;
+        public string CanonicalName => RawName;
+
+        public override string ToString() => DisplayName;
+    }
+
+    public sealed class EndpointPair
+    {
+        public EndpointPair(HostName localHostName, string localServiceName, HostName remoteHostName, string remoteServiceName)
+        {
+            LocalHostName = localHostName;
+            LocalServiceName = localServiceName;
+            RemoteHostName = remoteHostName;
+            RemoteServiceName = remoteServiceName;
+        }
+
+        public HostName LocalHostName { get; set; }
+        public string LocalServiceName { get; set; }
+        public HostName RemoteHostName { get; set; }
+        public string RemoteServiceName { get; set; }
+    }
+}
 
 namespace Windows.Networking.Connectivity
 {
@@ -16,8 +47,4 @@ namespace Windows.Networking.Proximity
     {
         public static ProximityDevice GetDefault() => null;
     }
-}
-
-namespace Windows.Networking
-{
 }

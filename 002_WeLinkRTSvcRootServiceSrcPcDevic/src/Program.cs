@@ -1,0 +1,13 @@
+using System.ServiceProcess;
+using WeLinkRTSvc.RootServiceSrc;
+
+namespace WeLinkRTSvc
+{
+    static class Program
+    {
+        static void Main()
+        {
+            ServiceBase.Run(new RootService());
+        }
+    }
+}
