@@ -43,6 +43,7 @@ namespace AppHubUsers
             {
                 HandleUserSwitch(e.Reason);
             });
+            SystemEvents.PowerModeChanged += (sender, e) => OnPowerModeChanged(e.Mode);
 
             // Nothing ever signals this handle, so the loop blocks forever and keeps the process
             // alive to receive session events.
