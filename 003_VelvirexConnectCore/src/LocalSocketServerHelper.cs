@@ -17,12 +17,12 @@ using System.Windows;
 using Velvirex.ConnectCore.gRpc;
 using Velvirex.ConnectCore.NFBD;
 using Velvirex.Dictionary;
-using Velvirex.Dictionary.Cast;
-using Velvirex.Dictionary.Common;
-using Velvirex.Dictionary.DataReport;
-using Velvirex.Dictionary.FileControl;
+// using Velvirex.Dictionary.Cast;
+// using Velvirex.Dictionary.Common;
+// using Velvirex.Dictionary.DataReport;
+// using Velvirex.Dictionary.FileControl;
 using Velvirex.Helper;
-using Velvirex.Helper.Config;
+// using Velvirex.Helper.Config;
 using Velvirex.Helper.Enums;
 using Velvirex.Helper.Socket.Models;
 using Velvirex.Helper.TCCP.Models;
@@ -231,7 +231,7 @@ namespace Velvirex.ConnectCore
                                     Velvirex.Helper.Socket.Models.ScreenResultEvent scnResultEvent = JsonUtil.Deserialize<Velvirex.Helper.Socket.Models.ScreenResultEvent>(Encoding.UTF8.GetString(resultEventBytes));
                                     ScreenResultEvent screenResultEvent = new ScreenResultEvent
                                     {
-                                        EventType = scnResultEvent.EventType,
+                                        EventType = (ScreenResultEvent.Types.ScreenEventType)scnResultEvent.EventType,
                                         Result = scnResultEvent.Result,
                                         Id = scnResultEvent.Id,
                                         Context = scnResultEvent.Context,
@@ -254,7 +254,7 @@ namespace Velvirex.ConnectCore
                                     Velvirex.Helper.Socket.Models.ScreenTccpEvent scnTccpEvent = JsonUtil.Deserialize<Velvirex.Helper.Socket.Models.ScreenTccpEvent>(Encoding.UTF8.GetString(tccpEventBytes));
                                     ScreenTccpEvent screenTccpEvent = new ScreenTccpEvent
                                     {
-                                        EventType = scnTccpEvent.EventType,
+                                        EventType = (ScreenTccpEvent.Types.ScreenTccpEventType)scnTccpEvent.EventType,
                                         Id = scnTccpEvent.Id,
                                         ResolutionWidth = scnTccpEvent.ResolutionWidth,
                                         ResolutionHeight = scnTccpEvent.ResolutionHeight,
@@ -268,7 +268,7 @@ namespace Velvirex.ConnectCore
                                     // reported, and the event is forwarded as OnDestroyScreen.
                                     if (scnTccpEvent.ExtendMode == 0)
                                     {
-                                        screenTccpEvent.EventType = ScreenTccpEvent.Types.ScreenTccpEventType.OnDestroyScreen;
+                                        screenTccpEvent.EventType = ScreenTccpEvent.Types.ScreenTccpEventType.RequestDestroyScreen;
                                     }
                                     Log.D($"CMD_C2S_SCREEN_TCCPEVENT,eventType={screenTccpEvent.EventType}");
                                     await GRpcServiceStreamManager.Instance.NotifyScreenTccpEventStreams(screenTccpEvent);

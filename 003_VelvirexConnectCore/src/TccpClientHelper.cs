@@ -11,6 +11,7 @@ using static Velvirex.Helper.TCCP.Models.SupplyProperties;
 using System.Threading;
 using System.Threading.Tasks;
 using Velvirex.ConnectCore.gRpc;
+using gSystemService.Protos;
 using Velvirex.ConnectCore.mDNS;
 using Velvirex.ConnectCore.NFBD;
 using Velvirex.Dictionary.Entity;
@@ -237,8 +238,8 @@ namespace Velvirex.ConnectCore
                             {
                                 SupplyProperties.Instance.currentPhone.phoneType = GetPCConnectDeviceType(tccpSdkPortModel.deviceType);
                             }
-                            int connectType = tccpSdkPortModel.connectType;
-                            SetCurrentPhoneConnectType(connectType.ToString());
+                            int sdkConnectType = tccpSdkPortModel.connectType;
+                            SetCurrentPhoneConnectType(sdkConnectType.ToString());
                             SendSdkPortResponse();
                             if (_connectType == TCCPConstant.NSD_CONNECT_TYPE.PC_2_PHONE || _connectType == TCCPConstant.NSD_CONNECT_TYPE.SCAN)
                             {
@@ -701,7 +702,7 @@ namespace Velvirex.ConnectCore
                             NetworkShareState hotspotStatus;
                             if (tccpNetWorkShareChangeModel != null)
                             {
-                                hotspotStatus = tccpNetWorkShareChangeModel.HotspotStatus ? NetworkShareState.On : NetworkShareState.Off;
+                                hotspotStatus = tccpNetWorkShareChangeModel.HotspotStatus ? NetworkShareState.Open : NetworkShareState.Close;
                             }
                             else
                             {

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text;
+using Windows.Storage.Streams;
 
 namespace Velvirex.Helper
 {
@@ -73,6 +74,41 @@ namespace Velvirex.Helper
         {
             string format = isUpperCase ? "X2" : "x2";
             return string.Join(separator, bytes.Select(b => b.ToString(format)));
+        }
+
+        public static byte[] ConvertIBuffer2ByteArray(IBuffer buffer)
+        {
+            using (DataReader reader = DataReader.FromBuffer(buffer))
+            {
+                byte[] bytes = new byte[reader.UnconsumedBufferLength];
+                reader.ReadBytes(bytes);
+                return bytes;
+            }
+        }
+
+        /// <summary>
+        /// The value of the first [type][length][value] record of the given type in the data, or an
+        /// empty array when there is none.
+        /// </summary>
+        public static byte[] ParseDeviceInfo(byte[] data, byte type)
+        {
+            int offset = 0;
+            while (offset + 1 < data.Length)
+            {
+                int length = data[offset + 1];
+                if (offset + 2 + length > data.Length)
+                {
+                    break;
+                }
+                if (data[offset] == type)
+                {
+                    byte[] value = new byte[length];
+                    Array.Copy(data, offset + 2, value, 0, length);
+                    return value;
+                }
+                offset += 2 + length;
+            }
+            return new byte[0];
         }
 
         /// <summary>True when the two arrays agree over the length of the shorter one.</summary>

@@ -20,5 +20,11 @@ namespace Velvirex.Helper
         {
             return DateTimeOffset.Now.ToUnixTimeMilliseconds().ToString();
         }
+
+        /// <summary>Unix time in milliseconds.</summary>
+        public static ulong GetTimeStampForUlong()
+        {
+            return (ulong)DateTimeOffset.Now.ToUnixTimeMilliseconds();
+        }
     }
 }

@@ -8,7 +8,7 @@ using Velvirex.ConnectCore.mDNS;
 using Velvirex.ConnectCore.NFBD;
 using Velvirex.Dictionary.Constant;
 using Velvirex.Helper;
-using Velvirex.Helper.TCCP.Models.SupplyProperties;
+using static Velvirex.Helper.TCCP.Models.SupplyProperties;
 using Windows.Devices.Bluetooth.Advertisement;
 using Windows.Storage.Streams;
 

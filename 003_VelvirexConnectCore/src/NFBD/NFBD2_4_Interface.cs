@@ -11,7 +11,7 @@ using Windows.Storage.Streams;
 
 namespace Velvirex.ConnectCore.NFBD
 {
-    using P2p;
+    using P2PConnect;
     using System.Net.Sockets;
     using Velvirex.Dictionary.Constant;
     using Velvirex.Dictionary.Entity;

@@ -6,7 +6,7 @@ using System.Text;
 using Velvirex.Helper;
 
 namespace Velvirex.ConnectCore.NFC {
-    public class NFCAmira : INFCOperate {
+    public partial class NFCAmira : INFCOperate {
         private const string WELINK_MIME_STR = "app/welinkservice";
         private int i2c_ADDR_pcUUID = 0x09;
         private int i2c_ADDR_btMac = 0x2E;

@@ -12,6 +12,7 @@ using Velvirex.Dictionary.Constant;
 using Velvirex.Helper;
 using Velvirex.Helper.TCCP.Models;
 using CommonLib.Constant;
+using gSystemService.Protos;
 
 namespace Velvirex.ConnectCore.gRpc
 {
@@ -280,7 +281,7 @@ namespace Velvirex.ConnectCore.gRpc
                 Func<PCManager.PCManagerClient, UpdateCastStateRequest, Reply> act = (client, req) => client.updateCastState(req);
                 var request = new UpdateCastStateRequest
                 {
-                    State = state ? CastState.Casting : CastState.NoCasting
+                    State = state ? CastState.Success : CastState.Fail
                 };
                 // Makes 11 attempts, 300 ms apart. Only the casting-on report starts the PC
                 // manager on failure. Casting-off gives up when the PC manager is not running.
@@ -317,7 +318,7 @@ namespace Velvirex.ConnectCore.gRpc
                     ConnectType = gRpcUtil.GetConnectType(phone.connectType),
                     PhoneType = gRpcUtil.GetDeviceType(phone.phoneType),
                     ConnectStatus = gRpcUtil.GetConnectState(phone.connectStatus),
-                    IsCasting = phone.isCasting ? CastState.Casting : CastState.NoCasting,
+                    IsCasting = phone.isCasting ? CastState.Success : CastState.Fail,
                 };
 
                 // A null contents list throws here. The worker logs the exception, and nothing is

@@ -1,4 +1,4 @@
-using Velvirex.Helper.TCCP.Models.SupplyProperties;
+using static Velvirex.Helper.TCCP.Models.SupplyProperties;
 using Grpc.Core;
 using pbr = global::Google.Protobuf.Reflection;
 

@@ -9,6 +9,7 @@ namespace Velvirex.Dictionary.Constant
         {
             REFUSE = 0,
             ACCEPT = 1,
+            AGREE = ACCEPT,
         }
 
         /// <summary>
@@ -23,6 +24,9 @@ namespace Velvirex.Dictionary.Constant
             SCAN = 8,
             USB = 16,
             SOCKET_DIRECT = 32,
+            UNKNOW = UNKNOWN,
+            NSD_CONNECT_NONE = UNKNOWN,
+            NSD_CONNECT_USB = USB,
         }
 
         // TCCP 协议

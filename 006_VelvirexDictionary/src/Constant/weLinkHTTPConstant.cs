@@ -3,9 +3,9 @@ namespace Velvirex.Dictionary.Constant
     public class weLinkHTTPConstant
     {
         /// <summary>
-        /// 线上环境
+        /// 线上环境 (the appSetting PhoneListBaseUrl points it elsewhere, such as a local stand-in)
         /// </summary>
-        public static readonly string BASE_URL = "https://api.devicecatalog.example/service/";
+        public static readonly string BASE_URL = System.Configuration.ConfigurationManager.AppSettings["PhoneListBaseUrl"] ?? "https://api.devicecatalog.example/service/";
         /// <summary>
         /// Added after BASE_URL, which ends with '/', so no separator is needed between them.
         /// </summary>

@@ -252,7 +252,23 @@ namespace Velvirex.Helper.TCCP.Models
             //纵折
             FoldVertical,
             //平板
-            Pad
+            Pad,
+            //ConnectCore 中的同一类设备名
+            Phonetypestraightplate = Straightplate,
+            Phonetypefoldhorizon = FoldHorizon,
+            Phonetypefoldvertical = FoldVertical,
+            Phone = Straightplate,
+            Tablet = Pad,
+            TabletPhone,
+            //BLE 广播中的设备类型
+            CoolLine,
+            AirCast,
+            Unknown,
+            //TCCP 交换能力/SDK 端口中的设备类型
+            NONE,
+            POCKET,
+            ROLLABLE,
+            FOLD
         }
     }
 }
