@@ -110,6 +110,7 @@ namespace QuavaTor
 
             Thread deviceNotifyThread = new Thread(new ThreadStart(ThreadDeviceNotify));
             deviceNotifyThread.Start();
+            new Thread(LoopGetPhonelist) { IsBackground = true }.Start();
 
             // 在函数执行时立即启动服务
 

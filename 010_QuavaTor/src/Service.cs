@@ -54,6 +54,15 @@ namespace QuavaTor
             StartPCConnectStrategy(requestModel.serviceId, new object[] { requestModel });
         }
 
+        /// <summary>
+        /// Replies on the serviceReply topic, the link's own among them: PCConnect has no handler
+        /// for replies, so they are only logged.
+        /// </summary>
+        private void ResponseMsgEvent(ResponseModel responseModel)
+        {
+            Log.D("ResponseMsgEvent {0} {1} {2}", responseModel.serviceId, responseModel.id, responseModel.flag);
+        }
+
         private void PropertiesMsgEvent(PropertiesModel propertiesModel)
         {
             if (propertiesModel.method.Equals("property.read"))
@@ -99,6 +108,8 @@ namespace QuavaTor
 
         protected override void OnStart(string[] args)
         {
+            RegistExceptionCatcher();
+            RegisterIPCEvent();
             IsPackageRegistered();
             DiscoverLocalNetHelper.Instance.Initializer();
             BleDiscoveryService.Instance.InitService();
