@@ -265,7 +265,7 @@ namespace Velvirex.ConnectCore
                                         Reason = scnTccpEvent.Reason,
                                     };
                                     // An ExtendMode of 0 overrides whatever EventType the helper
-                                    // reported, and the event is forwarded as OnDestroyScreen.
+                                    // reported, and the event is forwarded as RequestDestroyScreen.
                                     if (scnTccpEvent.ExtendMode == 0)
                                     {
                                         screenTccpEvent.EventType = ScreenTccpEvent.Types.ScreenTccpEventType.RequestDestroyScreen;

@@ -23,5 +23,11 @@ namespace Velvirex.Helper
             }
             return bytes;
         }
+
+        /// <summary>The cast window's name for ConvertToBluetoothAddressBytes.</summary>
+        public static byte[] GetBluetoothAddressInByte(ulong address)
+        {
+            return ConvertToBluetoothAddressBytes(address);
+        }
     }
 }

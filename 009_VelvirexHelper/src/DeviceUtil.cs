@@ -12,6 +12,12 @@ namespace Velvirex.Helper
             return Environment.MachineName;
         }
 
+        /// <summary>True when Windows apps use the dark theme (AppsUseLightTheme is 0).</summary>
+        public static bool IsWindowsDarkMode()
+        {
+            return "0".Equals(RegistryUtil.Read("Software\\Microsoft\\Windows\\CurrentVersion\\Themes\\Personalize", "AppsUseLightTheme", "1"));
+        }
+
         /// <summary>The first TCP port from startPort on that no listener or connection of this PC holds; -1 when none is left.</summary>
         public static int GetFirstAvailablePort(int startPort)
         {

@@ -96,6 +96,7 @@ namespace VelroRen
 
             AppUtil.ForceKillCastProcess();
 
+            GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.Register<ObreRen.ViewModel.PhoneWindowViewModel>();
             LocalSocketClientHelper.Instance.Connect(IPC_PORT);
             MouseHook.Instance.SetHook();
             Log.D("cast Application_Startup Over");

@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.Threading;
 using System.Windows;
 
+using DateTimeUtil = Velvirex.Helper.DateTimeUtil;
+
 namespace ObreRen.Utils
 {
     public class Log

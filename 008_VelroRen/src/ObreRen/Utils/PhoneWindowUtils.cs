@@ -6,7 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
-using TccpLib;
+using ObreRen.CsharpInterop;
 using ObreRen.Constant.UI;
 using Velvirex.Helper.Notification;
 using VelroRen;
@@ -125,6 +125,7 @@ namespace ObreRen.Utils
             FileTransferDispatcher.Instance.Init();
             Log.D("FileTransferDispatcher Init");
             TccpLibCallbackHelper.Instance.OnMsgNotifyCallback += Instance_OnMsgNotifyCallbackNewStyle;
+            TccpLibCallbackHelper.Instance.OnMsgNotifyCallback += Instance_OnMsgNotifyCallback;
             TccpLibCallbackHelper.Instance.OnTccpSyncBackupMsgCallback += OnTccpSyncBackupMsg;
             TccpLibCallbackHelper.Instance.OnSceneChangeCallback += (int id, int scene) =>
             {

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using VelroRen.Module;
 using VelroRen.Module.FilesTransfer;
+using TransferMessageBox = VelroRen.Module.FilesTransfer.TransferMessageBox;
 
 namespace SL.FilesTransfer
 {

@@ -1,6 +1,7 @@
 using System.Collections.Concurrent;
 using System.Runtime.InteropServices;
 using ObreRen.Constant;
+using ObreRen.CsharpInterop;
 using ObreRen.Constant.Service;
 using ObreRen.Constant.UI;
 using ObreRen.Model.WirelessProjection.QRProtocol;

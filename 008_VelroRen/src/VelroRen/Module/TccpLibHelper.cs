@@ -6,6 +6,7 @@ using ObreRen.Service;
 using ObreRen.Utils;
 using VelroRen.Module.IPC;
 using VelroRen.Code;
+using BluetoothUtil = Velvirex.Helper.BluetoothUtil;
 using static VelroRen.Module.PreviewEngine;
 using System.Windows;
 using System.Runtime.CompilerServices;

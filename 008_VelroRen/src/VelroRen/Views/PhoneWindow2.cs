@@ -32,6 +32,8 @@ using GalaSoft.MvvmLight.Messaging;
 using SharedClass;
 using Velvirex.Helper;
 using Velvirex.Dictionary.Constant;
+using TccpLibConstant = ObreRen.Constant.TccpLibConstant;
+using Log = ObreRen.Utils.Log;
 
 namespace VelroRen.Views
 {
@@ -1404,7 +1406,7 @@ namespace VelroRen.Views
         private void HandleP2pConnectStateChanged(PhoneWindowConstant.P2P_STATE p2pState)
         {
             Log.D($"处理P2P连接状态切换事件 p2pState: {p2pState}");
-            if (p2pState != PhoneWindowConstant.P2P_STATE.DISCONNECTED)
+            if (p2pState != PhoneWindowConstant.P2P_STATE.DISCONNECT)
             {
                 return;
             }

@@ -10,6 +10,7 @@ using GalaSoft.MvvmLight.Messaging;
 using ObreRen.Constant.UI;
 using VelroRen.Module.TCCP.FileTransfer;
 using ObreRen.Module.TCCP.Models;
+using JsonUtil = Velvirex.Helper.JsonUtil;
 using ObreRen.Utils;
 using System.Collections.Generic;
 

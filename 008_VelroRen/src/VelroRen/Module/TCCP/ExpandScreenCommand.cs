@@ -5,6 +5,7 @@ using System.Text;
 using Velvirex.Helper.Socket.Models;
 using ObreRen.Utils;
 using VelroRen.Module.IPC;
+using JsonUtil = Velvirex.Helper.JsonUtil;
 
 namespace VelroRen.Module.TCCP
 {

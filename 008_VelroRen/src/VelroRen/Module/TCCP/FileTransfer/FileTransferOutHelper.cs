@@ -9,7 +9,7 @@ using ObreRen;
 using ObreRen.Utils;
 using VelroRen.Module.FilesTransfer;
 using VelroRen.Module.TCCP.FileTransfer.Model;
-using VelroRen.Module.TCCP.Models.Local.DragEventModel;
+using static VelroRen.Module.TCCP.Models.Local.DragEventModel;
 using static ObreRen.Utils.TransferMessageBoxHelper;
 
 namespace VelroRen.Module.TCCP.FileTransfer

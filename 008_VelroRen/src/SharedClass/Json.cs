@@ -1,0 +1,12 @@
+using Velvirex.Helper;
+
+namespace SharedClass
+{
+    public static class Json
+    {
+        public static T ToObject<T>(string json)
+        {
+            return json.Deserialize<T>();
+        }
+    }
+}
