@@ -11,7 +11,7 @@ using Velvirex.Dictionary;
 using Velvirex.Dictionary.Constant;
 using Velvirex.Helper;
 using Velvirex.Helper.Socket;
-// using Velvirex.Dictionary.Cmd;
+using Velvirex.Dictionary.Cmd;
 using System.Linq;
 
 namespace Velvirex.ConnectCore

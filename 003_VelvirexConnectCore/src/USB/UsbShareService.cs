@@ -3,7 +3,7 @@ using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
-// using Velvirex.CommandProcessor;
+using Velvirex.CommandProcessor;
 using Velvirex.ConnectCore.NSD;
 using Velvirex.Dictionary.Constant;
 using Velvirex.Helper;

@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
-// using gProgram;
-// using gProgram.Protos;
+using gProgram;
+using gProgram.Protos;
 using gSystemService.Protos;
 using Grpc.Core;
 using Velvirex.Helper;
@@ -10,23 +10,23 @@ using Velvirex.ConnectCore.mDNS;
 using Amira;
 using Velvirex.Helper.TCCP.Models;
 using static Velvirex.Helper.TCCP.Models.SupplyProperties;
-// using Velvirex.Helper.Tccp.Tcp;
+using Velvirex.Helper.Tccp.Tcp;
 using static Velvirex.Helper.TCCP.Models.TccpExAbilityModel;
-// using static Velvirex.Helper.TCCP.Models.EnumHelper;
+using static Velvirex.Helper.TCCP.Models.EnumHelper;
 using Velvirex.ConnectCore.BLE;
 using Velvirex.ConnectCore.P2PConnect;
 using Velvirex.ConnectCore.NFBD;
-// using Velvirex.ConnectCore.HttpServer;
+using Velvirex.ConnectCore.HttpServer;
 using System.Threading.Tasks;
 using Windows.Devices.Enumeration;
-// using static Velvirex.Helper.TCCP.TccpConfigModel;
-// using Velvirex.Helper.Toast;
+using static Velvirex.Helper.TCCP.TccpConfigModel;
+using Velvirex.Helper.Toast;
 using static gSystemService.Protos.SystemService;
 using Windows.Devices.WiFi;
 using Windows.Devices.Bluetooth.Advertisement;
 using Windows.Devices.Radios;
 using Windows.ApplicationModel.Wallet;
-// using gExtendScreen.gRPC;
+using gExtendScreen.gRPC;
 
 namespace Velvirex.ConnectCore.gRpc
 {
