@@ -133,7 +133,7 @@ namespace WeLinkRTSvc.RootServiceSrc.PcDeviceActive
             string value = "1.2.2.0";
             using (var subkey = Registry.LocalMachine.OpenSubKey(AppConstant.REGISTRY_APP_DATA))
             {
-                value = subkey?.GetValue(AppConstant.REGISTRY_APP_VERSION)?.ToString();
+                value = subkey?.GetValue(AppConstant.REGISTRY_APP_VERSION)?.ToString() ?? value;
             }
             return value;
         }

@@ -61,7 +61,7 @@ namespace Velvirex.ConnectCore.NFC
             }
             Helper.Log.D("WriteP2PChannel:{0}", BitConverter.ToString(channelByte));
             SpTpNfc?.SipoTp_Suspend();
-            var result0 = SpTpNfc?.SipoTpNfc_WrBuff(channelByte, i2c_index_goChannel, 4);
+            var result0 = SpTpNfc?.SipoTpNfc_WrBuff(channelByte, i2c_index_goChannel - 1, 4);
 
             SpTpNfc?.SipoTp_Resume();
             Helper.Log.D("result{0}", result0);

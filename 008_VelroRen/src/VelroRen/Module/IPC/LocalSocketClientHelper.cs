@@ -192,18 +192,21 @@ namespace VelroRen.Module.IPC
                                 Log.D(
                                     "LocalSocketClientHelper receive CMD_S2C_CAST");
 
-                                // The fields of this frame are read inside the UI-thread callback.
-                                // When already casting they are left unread in the stream.
+                                // The fields of this frame are read inside the UI-thread callback,
+                                // and taken only when not already casting.
                                 App.Current.Dispatcher.Invoke(() =>
                                 {
+                                    int sdkPort = _reader.ReadInt32();
+                                    string remoteIp = _reader.ReadString();
+                                    string localIp = _reader.ReadString();
                                     if (App.IS_CASTING)
                                     {
                                         Log.D("already cast, skip");
                                         return;
                                     }
-                                    App.SDK_PORT = _reader.ReadInt32();
-                                    App.P2P_REMOTE_IP = _reader.ReadString();
-                                    App.P2P_LOCAL_IP = _reader.ReadString();
+                                    App.SDK_PORT = sdkPort;
+                                    App.P2P_REMOTE_IP = remoteIp;
+                                    App.P2P_LOCAL_IP = localIp;
 
                                     Log.D("SDK端口:" + App.SDK_PORT + "  手机P2P IP:" + App.P2P_REMOTE_IP + "  本地P2P IP端口:" + App.P2P_LOCAL_IP);
 

@@ -232,12 +232,11 @@ namespace VelroRen.Module.TCCP
             TccpLibCallbackHelper.Instance.OnRequestResetScreenCallback += () =>
             {
                 ObreRen.Utils.Log.D("ESCommandCallbacks--RequestResetScreen");
-                // This message is built but never passed to SendCommand, so a reset request
-                // produces only a log line.
                 ScreenTccpEvent msg = new()
                 {
                     EventType = ScreenTccpEventType.RequestReset
                 };
+                SendCommand(RequestEvent, msg);
             };
 
             // 请求销毁屏幕
