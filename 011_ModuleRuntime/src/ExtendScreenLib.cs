@@ -40,6 +40,8 @@ public delegate void OnReceiveFileCallback(int transportMode, string path, long 
 
 public delegate void OnReceiveFileFinishCallback();
 
+public delegate void OnReceiveProgressCallback(string fileId, string sendPath, string name, int progress, int type);
+
 public delegate void OnReceiveSingleSuccessCallback(string path, int type);
 
 public delegate void OnRequestDestroyScreenCallback(int id);
@@ -85,6 +87,8 @@ public delegate void OnStopPlayCallback(int port);
 public delegate void OnTccpConnectFailCallback();
 
 public delegate void OnTccpConnectSuccessCallback();
+
+public delegate void OnTccpSyncBackupMsgCallback(string info);
 
 public delegate void OnTearDownCallback();
 

@@ -52,6 +52,8 @@ public class TccpLib : IDisposable
     private OnRequestToggleScreenCallback onRequestToggleScreenCallback;
     private OnRequestRotateScreenCallback onRequestRotateScreenCallback;
     private OnSceneChangeCallback onSceneChangeCallback;
+    private OnReceiveProgressCallback onReceiveProgressCallback;
+    private OnTccpSyncBackupMsgCallback onTccpSyncBackupMsgCallback;
 
     public unsafe TccpLib()
     {
@@ -536,6 +538,20 @@ public class TccpLib : IDisposable
     {
         onSendFileProgressCallback = cb;
         Module.SetSendFileProgressListener((TccpListenerProxy*)tccpListener, cb);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void SetOnReceiveProgressCallback(OnReceiveProgressCallback cb)
+    {
+        onReceiveProgressCallback = cb;
+        Module.SetReceiveProgressListener((TccpListenerProxy*)tccpListener, cb);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void SetOnTccpSyncBackupMsgCallback(OnTccpSyncBackupMsgCallback cb)
+    {
+        onTccpSyncBackupMsgCallback = cb;
+        Module.SetTccpSyncBackupMsgListener((TccpListenerProxy*)tccpListener, cb);
         GC.KeepAlive(this);
     }
 

@@ -81,6 +81,8 @@ internal static unsafe class Module
     public static void SetSendFailListener(TccpListenerProxy* listener, OnSendFailCallback cb) { }
     public static void SetReceiveFailListener(TccpListenerProxy* listener, OnReceiveFailCallback cb) { }
     public static void SetSendFileProgressListener(TccpListenerProxy* listener, OnSendFileProgressCallback cb) { }
+    public static void SetReceiveProgressListener(TccpListenerProxy* listener, OnReceiveProgressCallback cb) { }
+    public static void SetTccpSyncBackupMsgListener(TccpListenerProxy* listener, OnTccpSyncBackupMsgCallback cb) { }
     public static void SetAdClipboardContentEventListener(TccpListenerProxy* listener, OnAdClipboardContentEventCallback cb) { }
     public static void SetNavModeChangeListener(TccpListenerProxy* listener, OnNavModeChangeCallback cb) { }
     public static void SetGetStorageSizeListener(TccpListenerProxy* listener, OnGetStorageSizeCallback cb) { }

@@ -1,5 +1,3 @@
-using ObreRen.Utils;
-
 namespace VelroRen.Module
 {
     /// <summary>
@@ -26,20 +24,16 @@ namespace VelroRen.Module
             _tccpLib.SetOnRunningContentChangedCallback(new OnRunningContentChangedCallback(OnRunningContentChangedEventCallbackDirect));
         }
 
-        /// <summary>
-        /// The cast SDK wrapper has no registration for receive progress or backup messages; the
-        /// delegates are kept ready for one, and nothing calls them until then.
-        /// </summary>
         private void SetOnReceiveProgressCallback()
         {
             onReceiveDirect = ReceiveProgressCb;
-            Log.DTccp("SetOnReceiveProgressCallback: no SDK registration");
+            _tccpLib.SetOnReceiveProgressCallback(new OnReceiveProgressCallback(onReceiveDirect));
         }
 
         private void SetOnTccpSyncBackupMsgCallback()
         {
             onTccpSyncBackupMsgCallbackDirect = OnTccpSyncBackupMsg;
-            Log.DTccp("SetOnTccpSyncBackupMsgCallback: no SDK registration");
+            _tccpLib.SetOnTccpSyncBackupMsgCallback(new global::OnTccpSyncBackupMsgCallback(onTccpSyncBackupMsgCallbackDirect));
         }
     }
 }
