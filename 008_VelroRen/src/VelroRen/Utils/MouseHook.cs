@@ -46,20 +46,6 @@ namespace VelroRen.Utils
             public IntPtr dwExtraInfo;
         }
 
-        private delegate IntPtr HookProc(int nCode, IntPtr wParam, IntPtr lParam);
-
-        [DllImport("user32.dll", SetLastError = true)]
-        private static extern IntPtr SetWindowsHookEx(int idHook, HookProc lpfn, IntPtr hMod, uint dwThreadId);
-
-        [DllImport("user32.dll", SetLastError = true)]
-        private static extern bool UnhookWindowsHookEx(IntPtr hhk);
-
-        [DllImport("user32.dll")]
-        private static extern IntPtr CallNextHookEx(IntPtr hhk, int nCode, IntPtr wParam, IntPtr lParam);
-
-        [DllImport("kernel32.dll", CharSet = CharSet.Unicode)]
-        private static extern IntPtr GetModuleHandle(string lpModuleName);
-
         [DllImport("user32.dll")]
         public static extern bool GetCursorPos(out MOUSEPOINT lpPoint);
 
@@ -76,7 +62,7 @@ namespace VelroRen.Utils
 
         private IntPtr hookHandle = IntPtr.Zero;
         // Kept in a field so the delegate handed to user32 is not collected.
-        private readonly HookProc hookProc;
+        private readonly PhoneWindowWinApi.HookProc hookProc;
 
         private MouseHook()
         {
@@ -91,7 +77,7 @@ namespace VelroRen.Utils
             }
             using (ProcessModule module = Process.GetCurrentProcess().MainModule)
             {
-                hookHandle = SetWindowsHookEx(WH_MOUSE_LL, hookProc, GetModuleHandle(module.ModuleName), 0);
+                hookHandle = PhoneWindowWinApi.SetWindowsHookEx(WH_MOUSE_LL, hookProc, PhoneWindowWinApi.GetModuleHandle(module.ModuleName), 0);
             }
             Log.D("MouseHook SetHook {0}", hookHandle);
         }
@@ -100,7 +86,7 @@ namespace VelroRen.Utils
         {
             if (hookHandle != IntPtr.Zero)
             {
-                UnhookWindowsHookEx(hookHandle);
+                PhoneWindowWinApi.UnhookWindowsHookEx(hookHandle);
                 hookHandle = IntPtr.Zero;
             }
         }
@@ -118,12 +104,12 @@ namespace VelroRen.Utils
                     case WM_RBUTTONDOWN: button = MouseButtons.Right; delta = MOUSE_DOWN; break;
                     case WM_RBUTTONUP: button = MouseButtons.Right; delta = MOUSE_UP; break;
                     case WM_MOUSEMOVE: break;
-                    default: return CallNextHookEx(hookHandle, nCode, wParam, lParam);
+                    default: return PhoneWindowWinApi.CallNextHookEx(hookHandle, nCode, wParam, lParam);
                 }
                 MSLLHOOKSTRUCT info = (MSLLHOOKSTRUCT)Marshal.PtrToStructure(lParam, typeof(MSLLHOOKSTRUCT));
                 MouseMoveEvent?.Invoke(new MouseEventArgs(button, delta == MOUSE_DOWN ? 1 : 0, info.pt.X, info.pt.Y, delta));
             }
-            return CallNextHookEx(hookHandle, nCode, wParam, lParam);
+            return PhoneWindowWinApi.CallNextHookEx(hookHandle, nCode, wParam, lParam);
         }
     }
 }

@@ -27,23 +27,9 @@ namespace VelroRen.Module.ShortcutKeyNotifications
 
         public static KeyEventHelper Instance { get; } = new KeyEventHelper();
 
-        private delegate IntPtr HookProc(int nCode, IntPtr wParam, IntPtr lParam);
-
-        [DllImport("user32.dll", SetLastError = true)]
-        private static extern IntPtr SetWindowsHookEx(int idHook, HookProc lpfn, IntPtr hMod, uint dwThreadId);
-
-        [DllImport("user32.dll", SetLastError = true)]
-        private static extern bool UnhookWindowsHookEx(IntPtr hhk);
-
-        [DllImport("user32.dll")]
-        private static extern IntPtr CallNextHookEx(IntPtr hhk, int nCode, IntPtr wParam, IntPtr lParam);
-
-        [DllImport("kernel32.dll", CharSet = CharSet.Unicode)]
-        private static extern IntPtr GetModuleHandle(string lpModuleName);
-
         private IntPtr hookHandle = IntPtr.Zero;
         // Kept in a field so the delegate handed to user32 is not collected.
-        private readonly HookProc hookProc;
+        private readonly PhoneWindowWinApi.HookProc hookProc;
 
         private KeyEventHelper()
         {
@@ -58,7 +44,7 @@ namespace VelroRen.Module.ShortcutKeyNotifications
             }
             using (ProcessModule module = Process.GetCurrentProcess().MainModule)
             {
-                hookHandle = SetWindowsHookEx(WH_KEYBOARD_LL, hookProc, GetModuleHandle(module.ModuleName), 0);
+                hookHandle = PhoneWindowWinApi.SetWindowsHookEx(WH_KEYBOARD_LL, hookProc, PhoneWindowWinApi.GetModuleHandle(module.ModuleName), 0);
             }
             Log.D("KeyEventHelper Start {0}", hookHandle);
         }
@@ -67,7 +53,7 @@ namespace VelroRen.Module.ShortcutKeyNotifications
         {
             if (hookHandle != IntPtr.Zero)
             {
-                UnhookWindowsHookEx(hookHandle);
+                PhoneWindowWinApi.UnhookWindowsHookEx(hookHandle);
                 hookHandle = IntPtr.Zero;
             }
         }
@@ -109,7 +95,7 @@ namespace VelroRen.Module.ShortcutKeyNotifications
                     KeyUpEvent?.Invoke(keyName);
                 }
             }
-            return CallNextHookEx(hookHandle, nCode, wParam, lParam);
+            return PhoneWindowWinApi.CallNextHookEx(hookHandle, nCode, wParam, lParam);
         }
     }
 }
