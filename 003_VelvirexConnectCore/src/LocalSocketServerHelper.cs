@@ -214,10 +214,10 @@ namespace Velvirex.ConnectCore
                                 break;
                             case (int)SocketCode.CMD_C2S_GET_STARTSTATE_ACK:
                                 Log.D("receive CMD_C2S_GET_STARTSTATE_ACK");
-                                // The response flag is set before the state changes, so a waiter
-                                // polling the flag sees the response as received.
-                                TccpCastUtil.receivedGetStartStateResponse = true;
+                                // The state changes before the response flag is set, so a waiter
+                                // polling the flag reads the answered state.
                                 TccpCastUtil.ChangeReStartState(_reader.ReadBoolean());
+                                TccpCastUtil.receivedGetStartStateResponse = true;
                                 break;
                             case (int)SocketCode.CMD_C2S_SCREEN_RESULTEVENT:
                                 Log.D("receive CMD_C2S_SCREEN_RESULTEVENT");

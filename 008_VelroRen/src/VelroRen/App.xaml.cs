@@ -87,6 +87,7 @@ namespace VelroRen
         {
             Log.D("cast Application_Startup");
             CurrentApp = this;
+            RegistExceptionCatcher();
             CheckValidationAndShutdown(e);
             AppCultureInfoInit();
             string[] args = e.Args;
