@@ -1,5 +1,6 @@
-// Stand-in for WMI (System.Management.ManagementClass and its instances): no WMI provider is here,
-// so a class has no instances and the callers take their "nothing found" branch.
+// Stand-in for WMI (System.Management.ManagementClass, ManagementObjectSearcher and their instances):
+// no WMI provider is here, so a class or query has no instances and the callers take their "nothing
+// found" branch.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -12,6 +13,18 @@ namespace System.Management
         }
 
         public ManagementObjectCollection GetInstances()
+        {
+            return new ManagementObjectCollection(new List<ManagementObject>());
+        }
+    }
+
+    public class ManagementObjectSearcher
+    {
+        public ManagementObjectSearcher(string queryString)
+        {
+        }
+
+        public ManagementObjectCollection Get()
         {
             return new ManagementObjectCollection(new List<ManagementObject>());
         }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Concurrent;
 using System.Configuration;
+using System.Globalization;
+using System.IO;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -12,6 +14,14 @@ namespace WeLinkRTSvcTests
     {
         protected readonly CareServer.CareServer server = new CareServer.CareServer(ConfigurationManager.AppSettings["CareServerBaseUrl"] + "/");
         protected readonly BlockingCollection<Tuple<string, string>> received = new BlockingCollection<Tuple<string, string>>();
+
+        static CareServerTestBase()
+        {
+            // The service's region comes from the culture, and Mono has none for LANG=C.
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("en-US");
+            // HKLM values that a test sets go to a store of the tests', not the machine's.
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "registry"));
+        }
 
         protected CareServerTestBase()
         {
