@@ -1,6 +1,7 @@
 // Stand-in for the maker's phone-list service (POST appliance/pcconnect/phone/list with the form
 // fields dataVersion and clientType): on 127.0.0.1 it answers from phonelist.json, with the list
-// when the client's dataVersion is older than its own, with flag 0 and no list otherwise.
+// when its own version is at least the client's dataVersion (the version the client asks for next),
+// with flag 0 and no list otherwise.
 using System;
 using System.IO;
 using System.Net;
@@ -27,7 +28,7 @@ namespace PhoneListServer
                 HttpListenerContext context = listener.GetContext();
                 string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
                 int.TryParse(HttpUtility.ParseQueryString(body)["dataVersion"], out int clientVersion);
-                bool newer = clientVersion < (int)list["dataVersion"];
+                bool newer = clientVersion <= (int)list["dataVersion"];
                 string reply = JsonConvert.SerializeObject(new { flag = newer ? 1 : 0, msg = newer ? "success" : "latest", ret = newer ? list : null });
                 Console.WriteLine("{0} dataVersion={1} -> flag {2}", context.Request.Url.AbsolutePath, clientVersion, newer ? 1 : 0);
                 byte[] bytes = Encoding.UTF8.GetBytes(reply);

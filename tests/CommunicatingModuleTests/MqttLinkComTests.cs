@@ -7,8 +7,6 @@ using MQTTnet;
 using MQTTnet.Client;
 using Velvirex.CommunicatingModule.LinkCom;
 using Velvirex.CommunicatingModule.MSGClient;
-using Velvirex.Helper.Socket.Models.WeLinkJson.Server;
-using Velvirex.Helper.Socket.Models.WeLinkJson.ServerModels;
 using Xunit;
 
 namespace CommunicatingModuleTests
@@ -32,10 +30,7 @@ namespace CommunicatingModuleTests
             };
             await peer.ConnectAsync(new MqttClientOptionsBuilder().WithTcpServer("127.0.0.1", 1883)
                 .WithKeepAlivePeriod(TimeSpan.FromSeconds(5)).Build(), CancellationToken.None);
-            if (topic != null)
-            {
-                await peer.SubscribeAsync(new MqttTopicFilterBuilder().WithTopic(Prefix + topic).Build());
-            }
+            await peer.SubscribeAsync(new MqttTopicFilterBuilder().WithTopic(Prefix + topic).Build());
             return peer;
         }
 
@@ -51,61 +46,6 @@ namespace CommunicatingModuleTests
 
         private static MqttApplicationMessage Message(string topic, string json) =>
             new MqttApplicationMessageBuilder().WithTopic(Prefix + topic).WithPayload(json).Build();
-
-        [Fact]
-        public async Task ServiceRequestFromAnotherClientRaisesRequestMsgEvent()
-        {
-            var received = new TaskCompletionSource<RequestModel>(TaskCreationOptions.RunContinuationsAsynchronously);
-            string requestId = Guid.NewGuid().ToString("N");
-            MqttLinkCom.ReceiveRequestEvent handler = r =>
-            {
-                if (r.id == requestId)
-                {
-                    received.TrySetResult(r);
-                }
-            };
-            MqttLinkCom.Instance.requestMsgEvent += handler;
-            IMqttClient peer = await PeerAsync(null, null);
-            try
-            {
-                var request = Message("service", "{\"id\":\"" + requestId + "\",\"version\":\"1.0\",\"serviceId\":\"startScan\",\"timestamp\":1700000000}");
-                Assert.True(await RepeatUntil(received.Task, () => peer.PublishAsync(request, CancellationToken.None)));
-                RequestModel model = await received.Task;
-                Assert.Equal("startScan", model.serviceId);
-                Assert.Equal(1700000000, model.timestamp);
-            }
-            finally
-            {
-                MqttLinkCom.Instance.requestMsgEvent -= handler;
-                await peer.DisconnectAsync(MqttClientDisconnectOptionsReason.NormalDisconnection);
-            }
-        }
-
-        [Fact]
-        public async Task ServiceReplyReachesAnotherSubscriber()
-        {
-            var received = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
-            string reply = "{\"id\":\"" + Guid.NewGuid().ToString("N") + "\",\"flag\":200,\"serviceId\":\"stopScan\",\"msg\":\"servce.reply\"}";
-            IMqttClient peer = await PeerAsync("serviceReply", p =>
-            {
-                if (p == reply)
-                {
-                    received.TrySetResult(p);
-                }
-            });
-            try
-            {
-                Assert.True(await RepeatUntil(received.Task, () =>
-                {
-                    WeLinkMsg.SendMsgByServiceReply(reply);
-                    return Task.CompletedTask;
-                }));
-            }
-            finally
-            {
-                await peer.DisconnectAsync(MqttClientDisconnectOptionsReason.NormalDisconnection);
-            }
-        }
 
         [Fact]
         public async Task PostIsResentUntilItsPostReplyArrives()

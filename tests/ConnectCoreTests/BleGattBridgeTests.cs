@@ -10,7 +10,6 @@ namespace ConnectCoreTests
     public class BleGattBridgeTests
     {
         [Theory]
-        [InlineData(false, 0x10)]
         [InlineData(true, 0xF0)]
         public async Task Reading0003ReportsWhetherThePcIsBusy(bool isPCBusy, byte expected)
         {

@@ -24,7 +24,8 @@ namespace QuavaTorTests
         public void ControlApiAnswersTheUiOnThePortItRegistered()
         {
             Assert.Matches(@"^PROBE pcwelink SPort \d+$", run.Line("PROBE pcwelink SPort"));
-            Assert.StartsWith("PROBE pcwelink GetConnectedDeviceInfo {", run.Line("PROBE pcwelink GetConnectedDeviceInfo"));
+            // No phone is connected yet: a blank phone, whose type maps to the default one.
+            Assert.Equal("PROBE pcwelink GetConnectedDeviceInfo { \"phoneType\": \"PHONETYPE_STRAIGHTPLATE\" }", run.Line("PROBE pcwelink GetConnectedDeviceInfo"));
             Assert.Equal("PROBE pcwelink StartBleScan Success", run.Line("PROBE pcwelink StartBleScan"));
             Assert.Equal("PROBE pcwelink StopBleScan Success", run.Line("PROBE pcwelink StopBleScan"));
         }
