@@ -13,9 +13,7 @@ namespace Velvirex.Helper
         private static readonly string TAG = "OneLeap";
         private static readonly string TAG_BLE = "BLE";
         private static readonly string TAG_P2P = "P2P";
-        private static readonly string TAG_TWS = "TWS";
         private static readonly string TAG_TCCP = "TCCP";
-        private static readonly string TAG_SCREEN = "SCREEN";
 
         private static readonly int pid = Process.GetCurrentProcess().Id;
 
@@ -41,30 +39,16 @@ namespace Velvirex.Helper
         public static void E(string msg) => ETag(TAG, msg);
         public static void E(string format, object arg0) => ETag(TAG, format, arg0);
         public static void E(string format, params object[] args) => ETag(TAG, format, args);
-        public static void DCb(string msg) => DTagCb(TAG, msg);
-        public static void DCb(string format, object arg0) => DTagCb(TAG, format, arg0);
-        public static void DCb(string format, params object[] args) => DTagCb(TAG, format, args);
-        public static void ECb(string msg) => ETagCb(TAG, msg);
-        public static void ECb(string format, object arg0) => ETagCb(TAG, format, arg0);
-        public static void ECb(string format, params object[] args) => ETagCb(TAG, format, args);
         public static void DBle(string msg) => DTag(TAG_BLE, msg);
         public static void DBle(string format, object arg0) => DTag(TAG_BLE, format, arg0);
         public static void DBle(string format, params object[] args) => DTag(TAG_BLE, format, args);
         public static void EBle(string msg) => ETag(TAG_BLE, msg);
         public static void EBle(string format, object arg0) => ETag(TAG_BLE, format, arg0);
-        public static void EBle(string format, params object[] args) => ETag(TAG_BLE, format, args);
         public static void DP2p(string msg) => DTag(TAG_P2P, msg);
         public static void DP2p(string format, object arg0) => DTag(TAG_P2P, format, arg0);
         public static void DP2p(string format, params object[] args) => DTag(TAG_P2P, format, args);
         public static void EP2p(string msg) => ETag(TAG_P2P, msg);
         public static void EP2p(string format, object arg0) => ETag(TAG_P2P, format, arg0);
-        public static void EP2p(string format, params object[] args) => ETag(TAG_P2P, format, args);
-        public static void DTws(string msg) => DTag(TAG_TWS, msg);
-        public static void DTws(string format, object arg0) => DTag(TAG_TWS, format, arg0);
-        public static void DTws(string format, params object[] args) => DTag(TAG_TWS, format, args);
-        public static void ETws(string msg) => ETag(TAG_TWS, msg);
-        public static void ETws(string format, object arg0) => ETag(TAG_TWS, format, arg0);
-        public static void ETws(string format, params object[] args) => ETag(TAG_TWS, format, args);
         public static void DTccp(string msg) => DTag(TAG_TCCP, msg);
         public static void DTccp(string format, object arg0) => DTag(TAG_TCCP, format, arg0);
         public static void DTccp(string format, params object[] args) => DTag(TAG_TCCP, format, args);
@@ -77,9 +61,6 @@ namespace Velvirex.Helper
         public static void ETccpCb(string msg) => ETagCb(TAG_TCCP, msg);
         public static void ETccpCb(string format, object arg0) => ETagCb(TAG_TCCP, format, arg0);
         public static void ETccpCb(string format, params object[] args) => ETagCb(TAG_TCCP, format, args);
-        public static void DScr(string msg) => DTag(TAG_SCREEN, msg);
-        public static void DScr(string format, object arg0) => DTag(TAG_SCREEN, format, arg0);
-        public static void DScr(string format, params object[] args) => DTag(TAG_SCREEN, format, args);
 
         private static void ShowLog(string level, string tag, string msg, bool callback)
         {
