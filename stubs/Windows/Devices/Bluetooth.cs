@@ -6,8 +6,7 @@ namespace Windows.Devices.Bluetooth
 {
     public enum BluetoothError
     {
-        Success = 0, RadioNotAvailable = 1, ResourceInUse = 2, DeviceNotConnected = 3, OtherError = 4,
-        DisabledByPolicy = 5, NotSupported = 6, DisabledByUser = 7, ConsentRequired = 8, TransportNotSupported = 9,
+        Success = 0,
     }
 
     public sealed class BluetoothAdapter

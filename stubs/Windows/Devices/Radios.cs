@@ -6,7 +6,7 @@ namespace Windows.Devices.Radios
 {
     public enum RadioKind
     {
-        Other = 0, WiFi = 1, MobileBroadband = 2, Bluetooth = 3, FM = 4,
+        WiFi = 1, Bluetooth = 3,
     }
 
     public enum RadioState
@@ -16,7 +16,7 @@ namespace Windows.Devices.Radios
 
     public enum RadioAccessStatus
     {
-        Unspecified = 0, Allowed = 1, DeniedByUser = 2, DeniedBySystem = 3,
+        Allowed = 1, DeniedBySystem = 3,
     }
 
     public sealed class Radio

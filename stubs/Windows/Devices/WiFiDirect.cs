@@ -14,14 +14,9 @@ namespace Windows.Devices.WiFiDirect
         Created = 0, Started = 1, Stopped = 2, Aborted = 3,
     }
 
-    public enum WiFiDirectError
-    {
-        Success = 0, RadioNotAvailable = 1, ResourceInUse = 2,
-    }
-
     public enum WiFiDirectAdvertisementListenStateDiscoverability
     {
-        None = 0, Normal = 1, Intensive = 2,
+        Normal = 1,
     }
 
     public enum WiFiDirectConnectionStatus
@@ -52,7 +47,6 @@ namespace Windows.Devices.WiFiDirect
         internal WiFiDirectAdvertisementPublisherStatusChangedEventArgs(WiFiDirectAdvertisementPublisherStatus status) { Status = status; }
 
         public WiFiDirectAdvertisementPublisherStatus Status { get; }
-        public WiFiDirectError Error => WiFiDirectError.Success;
     }
 
     public sealed class WiFiDirectAdvertisementPublisher

@@ -1,5 +1,6 @@
 // Stand-in for Windows.Foundation (WinRT async operations and event handlers) and for the
-// System.Runtime.WindowsRuntime awaiter extensions: the WinRT host is not here.
+// System.Runtime.WindowsRuntime awaiter extension: operations come back already completed, and
+// events are raised one after another on the thread pool.
 using System;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
@@ -26,11 +27,6 @@ namespace Windows.Foundation
         public void Dispose() => Complete();
     }
 
-    public interface IAsyncAction
-    {
-        Task AsTask();
-    }
-
     public interface IAsyncOperation<TResult>
     {
         Task<TResult> AsTask();
@@ -40,20 +36,12 @@ namespace Windows.Foundation
     public static class AsyncInfo
     {
         public static IAsyncOperation<T> FromResult<T>(T result) => new Operation<T>(Task.FromResult(result));
-        public static IAsyncAction Completed() => new Action(Task.FromResult(true));
 
         private sealed class Operation<T> : IAsyncOperation<T>
         {
             private readonly Task<T> task;
             public Operation(Task<T> task) { this.task = task; }
             public Task<T> AsTask() => task;
-        }
-
-        private sealed class Action : IAsyncAction
-        {
-            private readonly Task task;
-            public Action(Task task) { this.task = task; }
-            public Task AsTask() => task;
         }
     }
 
@@ -78,7 +66,5 @@ namespace System
     public static class WindowsRuntimeSystemExtensions
     {
         public static TaskAwaiter<T> GetAwaiter<T>(this global::Windows.Foundation.IAsyncOperation<T> operation) => operation.AsTask().GetAwaiter();
-        public static TaskAwaiter GetAwaiter(this global::Windows.Foundation.IAsyncAction action) => action.AsTask().GetAwaiter();
-        public static Task<T> AsTask<T>(this global::Windows.Foundation.IAsyncOperation<T> operation) => operation.AsTask();
     }
 }

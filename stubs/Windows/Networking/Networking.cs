@@ -1,30 +1,16 @@
-// Stand-in for Windows.Networking (host names, endpoint pairs, connectivity, proximity): the WinRT
-// host is not here.
+// Stand-in for Windows.Networking (host names, endpoint pairs, connectivity, proximity): they only
+// carry values; no host, adapter or proximity device is listed.
 using System;
 
 namespace Windows.Networking
 {
     public sealed class HostName
     {
-        public HostName(string hostName) { RawName = hostName; }
-
         public string RawName { get; }
-        public string DisplayName => RawName;
-        public string CanonicalName => RawName;
-
-        public override string ToString() => DisplayName;
     }
 
     public sealed class EndpointPair
     {
-        public EndpointPair(HostName localHostName, string localServiceName, HostName remoteHostName, string remoteServiceName)
-        {
-            LocalHostName = localHostName;
-            LocalServiceName = localServiceName;
-            RemoteHostName = remoteHostName;
-            RemoteServiceName = remoteServiceName;
-        }
-
         public HostName LocalHostName { get; set; }
         public string LocalServiceName { get; set; }
         public HostName RemoteHostName { get; set; }
@@ -42,9 +28,8 @@ namespace Windows.Networking.Connectivity
 
 namespace Windows.Networking.Proximity
 {
-    /// <summary>The NFC proximity device: a PC without one, so there is no default device.</summary>
+    // Only named by a using; this keeps the namespace.
     public sealed class ProximityDevice
     {
-        public static ProximityDevice GetDefault() => null;
     }
 }

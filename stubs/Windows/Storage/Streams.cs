@@ -1,5 +1,5 @@
-// Stand-in for Windows.Storage.Streams (WinRT buffers, DataReader, DataWriter): the WinRT host is
-// not here. Buffers are byte arrays; the reader and writer do the byte work themselves.
+// Stand-in for Windows.Storage.Streams (WinRT buffers, DataReader, DataWriter): buffers are byte
+// arrays, and DataReader and DataWriter do the real byte work.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -8,8 +8,6 @@ namespace Windows.Storage.Streams
 {
     public interface IBuffer
     {
-        uint Capacity { get; }
-        uint Length { get; set; }
     }
 
     internal sealed class ArrayBuffer : IBuffer
@@ -17,7 +15,6 @@ namespace Windows.Storage.Streams
         public ArrayBuffer(byte[] bytes) { Bytes = bytes; Length = (uint)bytes.Length; }
 
         public byte[] Bytes { get; }
-        public uint Capacity => (uint)Bytes.Length;
         public uint Length { get; set; }
 
         public static byte[] BytesOf(IBuffer buffer)
@@ -35,8 +32,6 @@ namespace Windows.Storage.Streams
     public sealed class DataWriter : IDisposable
     {
         private readonly List<byte> bytes = new List<byte>();
-
-        public uint UnstoredBufferLength => (uint)bytes.Count;
 
         public void WriteByte(byte value) => bytes.Add(value);
 
@@ -70,21 +65,9 @@ namespace Windows.Storage.Streams
 
         public uint UnconsumedBufferLength => (uint)(bytes.Length - position);
 
-        public byte ReadByte()
-        {
-            Take(1);
-            return bytes[position - 1];
-        }
-
         public void ReadBytes(byte[] value)
         {
             Array.Copy(bytes, Take(value.Length), value, 0, value.Length);
-        }
-
-        public string ReadString(uint codeUnitCount)
-        {
-            int start = Take((int)codeUnitCount);
-            return Encoding.UTF8.GetString(bytes, start, (int)codeUnitCount);
         }
 
         public void Dispose() { }

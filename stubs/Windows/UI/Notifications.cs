@@ -44,8 +44,6 @@ namespace Windows.Data.Xml.Dom
 
         internal XmlNodeList(System.Xml.XmlNodeList nodes) { this.nodes = nodes; }
 
-        public uint Length => (uint)nodes.Count;
-
         public IXmlNode this[int index] => new XmlElement(nodes[index]);
     }
 
@@ -70,15 +68,12 @@ namespace Windows.UI.Notifications
 {
     public enum ToastTemplateType
     {
-        ToastImageAndText01 = 0, ToastImageAndText02 = 1, ToastImageAndText03 = 2, ToastImageAndText04 = 3,
-        ToastText01 = 4, ToastText02 = 5, ToastText03 = 6, ToastText04 = 7,
+        ToastText04 = 7,
     }
 
     public sealed class ToastNotification
     {
-        public ToastNotification(XmlDocument content) { Content = content; }
-
-        public XmlDocument Content { get; }
+        public ToastNotification(XmlDocument content) { }
     }
 
     public sealed class ToastNotifier
