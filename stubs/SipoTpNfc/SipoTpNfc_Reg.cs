@@ -6,11 +6,8 @@ namespace SipoTpNfc_dll
 {
     public class SipoTpNfc_Reg
     {
-        private readonly Action onPhoneTouched;
-
         public SipoTpNfc_Reg(Action onPhoneTouched)
         {
-            this.onPhoneTouched = onPhoneTouched;
         }
 
         public int SipoTpNfc_GetVer(ref int ver, ref int model)
