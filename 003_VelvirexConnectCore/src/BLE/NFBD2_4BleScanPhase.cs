@@ -40,7 +40,10 @@ namespace Velvirex.ConnectCore.BLE
             Log.DBle("NFBD2_4BleScanPhase StartScan");
             // Clearing the list on each start means devices from an earlier scan are not kept
             // across a restart, and no change event is raised for the clear.
-            _searchedPhoneList.Clear();
+            lock (_searchedPhoneList)
+            {
+                _searchedPhoneList.Clear();
+            }
             WatchAdvertisment();
             if (!timeState)
             {
@@ -453,20 +456,26 @@ namespace Velvirex.ConnectCore.BLE
                             phone.bleAddress = args.BluetoothAddress;
                             phone.advVersion = uuid[3];
                             phone.isFindByBle50 = isBle50;
-                            _searchedPhoneList.Add(phone);
+                            lock (_searchedPhoneList)
+                            {
+                                _searchedPhoneList.Add(phone);
+                            }
                             _isSearchedDeviceUpdate = true;
                         }
 
                         // Stale entries are pruned on every matching advertisement, not only by
                         // the timer. An entry expires once it has gone 10 s (AD_NO_REFRESH_TIME ×
                         // 1000 ms) without an update.
-                        for (int i = (_searchedPhoneList.Count - 1); i >= 0; i--)
+                        lock (_searchedPhoneList)
                         {
-                            if ((timeStamp - _searchedPhoneList[i].updateTimeStamp) > AD_NO_REFRESH_TIME * 1000)
+                            for (int i = (_searchedPhoneList.Count - 1); i >= 0; i--)
                             {
-                                Log.DBle("device too long time no update, remove from list");
-                                _searchedPhoneList.RemoveAt(i);
-                                _isSearchedDeviceUpdate = true;
+                                if ((timeStamp - _searchedPhoneList[i].updateTimeStamp) > AD_NO_REFRESH_TIME * 1000)
+                                {
+                                    Log.DBle("device too long time no update, remove from list");
+                                    _searchedPhoneList.RemoveAt(i);
+                                    _isSearchedDeviceUpdate = true;
+                                }
                             }
                         }
                     }
@@ -497,9 +506,9 @@ namespace Velvirex.ConnectCore.BLE
             {
                 long currentTimeStamp = DateTimeUtil.GetTimeStampInLong();
                 List<PhoneSearched> tmpSearchedPhoneList = new List<PhoneSearched>();
-                // The entries are copied under the lock, and the copy is filtered outside it. The
-                // filtered copy then replaces the list reference, so listeners from now on receive
-                // different objects from the ones that were updated before.
+                // The entries are copied under the lock, and the copy is filtered outside it. If
+                // the copy shows expired entries, the list itself is then pruned under the lock,
+                // so entries added or refreshed in between are kept.
                 lock (_searchedPhoneList)
                 {
                     foreach (PhoneSearched phoneSearched in _searchedPhoneList)
@@ -530,11 +539,25 @@ namespace Velvirex.ConnectCore.BLE
                 tmpSearchedPhoneList.RemoveAll(t => { return currentTimeStamp - t.updateTimeStamp > AD_NO_REFRESH_TIME * 1000; });
                 if (originPhoneListCount != tmpSearchedPhoneList.Count)
                 {
-                    // Replacing the reference means later locks are taken on the new list, not on
-                    // the object other threads may be holding a lock on.
-                    _searchedPhoneList = tmpSearchedPhoneList;
-                    Log.EBle("SearchedPhoneList update timeOut ,notify phoneList change.");
-                    PhoneSearchListChanged?.Invoke(tmpSearchedPhoneList);
+                    // Pruning in place keeps the list reference, so every thread locks the same
+                    // object.
+                    bool isRemoved = false;
+                    lock (_searchedPhoneList)
+                    {
+                        for (int i = _searchedPhoneList.Count - 1; i >= 0; i--)
+                        {
+                            if (currentTimeStamp - _searchedPhoneList[i].updateTimeStamp > AD_NO_REFRESH_TIME * 1000)
+                            {
+                                _searchedPhoneList.RemoveAt(i);
+                                isRemoved = true;
+                            }
+                        }
+                    }
+                    if (isRemoved)
+                    {
+                        Log.EBle("SearchedPhoneList update timeOut ,notify phoneList change.");
+                        PhoneSearchListChanged?.Invoke(_searchedPhoneList);
+                    }
                 }
             }
             catch (Exception ex)
