@@ -29,7 +29,7 @@ namespace Velvirex.ConnectCore
             get
             {
                 // Connected means at least one accepted client is still in the dictionary; entries
-                // are removed only when a receive fails.
+                // are removed when a receive fails or the peer closes.
                 return ClientSocketList.Any();
             }
         }
@@ -77,6 +77,7 @@ namespace Velvirex.ConnectCore
                 RegistryUtil.CreateOrUpdate(RegistryConstant.REGISTRY_APP_DATA, RegistryConstant.REGISTRY_SERVICE_PORT, port.ToString());
             IPEndPoint endPoint = new IPEndPoint(ip, port);
             socket.Bind(endPoint);
+            socketWatch = socket;
             // The second Listen call replaces the backlog with 10.
             socket.Listen(20);
             socket.Listen(10);
@@ -91,6 +92,8 @@ namespace Velvirex.ConnectCore
         {
             if (ThreadWatch != null)
                 ThreadWatch.Abort();//关闭监听
+            if (socketWatch != null)
+                socketWatch.Close();
 
         }
 
@@ -103,18 +106,32 @@ namespace Velvirex.ConnectCore
             // Every accepted client shares one handler; the next accept is started only at the
             // end, so an exception thrown earlier in this method stops all further accepts.
             Socket socketWatch = (Socket)result.AsyncState;
-            Socket socketSend = socketWatch.EndAccept(result);
+            Socket socketSend;
+            try
+            {
+                socketSend = socketWatch.EndAccept(result);
+            }
+            catch (ObjectDisposedException)
+            {
+                return;
+            }
             string endPointKey = socketSend.RemoteEndPoint.ToString();
             // Keyed by remote endpoint string; Dictionary.Add throws if the same key is already
             // present.
-            ClientSocketList.Add(endPointKey, socketSend);
+            lock (LockObj)
+            {
+                ClientSocketList.Add(endPointKey, socketSend);
+            }
             Log.D("连接成功: " + endPointKey);
 
             //发送消息
             SendHello();
 
             SocketTcpPack socketTcpPack = new SocketTcpPack(1024);
-            ReceiveBufferDic.Add(endPointKey, socketTcpPack);
+            lock (LockObj)
+            {
+                ReceiveBufferDic.Add(endPointKey, socketTcpPack);
+            }
 
             socketSend.BeginReceive(
                 ReceiveBufferDic[endPointKey].Buffer,
@@ -140,8 +157,8 @@ namespace Velvirex.ConnectCore
             try
             {
                 int length = socket.EndReceive(result);
-                // A zero-length read means the peer closed; it is not treated as an error here and
-                // a new receive is still posted.
+                // A zero-length read means the peer closed; the client is removed and no new
+                // receive is posted.
                 if (length > 0)
                 {
                     //解包
@@ -153,13 +170,26 @@ namespace Velvirex.ConnectCore
                         foreach (ReceiveDataModel item in ReceiveBufferDic[endPointKey].DataList)
                         {
                             string receiveContent = System.Text.Encoding.UTF8.GetString(item.Content, 0, item.DataLength);
-                            ShowReceiveDataWithDelegate(receiveContent);
+                            try
+                            {
+                                ShowReceiveDataWithDelegate(receiveContent);
+                            }
+                            catch (Exception ex)
+                            {
+                                Log.E("处理消息失败： " + ex.Message);
+                            }
                         }
 
                         // Cleared after dispatch so the next frame starts with an empty buffer.
                         ReceiveBufferDic[endPointKey].Clear();
                     }
 
+                }
+                else
+                {
+                    Close(endPointKey);
+                    socket.Close();
+                    return;
                 }
                 //继续下一次远程连接  服务器是在不断接受中的 
                 socket.BeginReceive(
@@ -301,8 +331,11 @@ namespace Velvirex.ConnectCore
         {
             Log.D("客户端： " + ip + " 断开连接");
             // Only the dictionaries are updated; the socket itself is not closed here.
-            ClientSocketList.Remove(ip);
-            ReceiveBufferDic.Remove(ip);
+            lock (LockObj)
+            {
+                ClientSocketList.Remove(ip);
+                ReceiveBufferDic.Remove(ip);
+            }
         }
 
         public void SendHello(int data = 0)
