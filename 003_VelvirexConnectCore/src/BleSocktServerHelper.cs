@@ -45,7 +45,10 @@ namespace Velvirex.ConnectCore
         {
             get
             {
-                return clientConnectionItems.Any(t => t.IsConnect);
+                lock (LockObj)
+                {
+                    return clientConnectionItems.Any(t => t.IsConnect);
+                }
             }
             set { isConnect = value; }
         }
@@ -104,8 +107,29 @@ namespace Velvirex.ConnectCore
         /// </summary>
         public void StopSorcketServerClient()
         {
-            ThreadWatch.Abort();
-            Connection.Disconnect(false);
+            if (socketWatch != null)
+            {
+                socketWatch.Close();
+            }
+            CloseAllClients();
+        }
+
+        private void CloseAllClients()
+        {
+            lock (LockObj)
+            {
+                foreach (var model in clientConnectionItems)
+                {
+                    try
+                    {
+                        model.Socket.Shutdown(SocketShutdown.Both);
+                    }
+                    catch (Exception ex)
+                    {
+                        Log.E("Shutdown Error :" + ex.Message);
+                    }
+                }
+            }
         }
 
         /// <summary>
@@ -125,7 +149,6 @@ namespace Velvirex.ConnectCore
                     break;
                 }
 
-                SendHello(BleDiscoveryService.isHaveNFC);
                 string str = Connection.RemoteEndPoint.ToString();
                 Log.D("成功与" + str + "客户端建立连接！\t\n");
 
@@ -134,7 +157,11 @@ namespace Velvirex.ConnectCore
                     Socket = Connection,
                     LastTime = GetCurrentTime(),
                 };
-                clientConnectionItems.Add(scoketModel);
+                lock (LockObj)
+                {
+                    clientConnectionItems.Add(scoketModel);
+                }
+                SendHello(BleDiscoveryService.isHaveNFC);
                 Thread thr = new Thread(ReceiveMessage);
                 thr.IsBackground = true;
                 thr.Start(Connection);
@@ -157,6 +184,10 @@ namespace Velvirex.ConnectCore
                     {
                         //将接受到的数据存入到输入  arrServerRecMsg中
                         int length = socketServer.Receive(arrServerRecMsg);
+                        if (length == 0)
+                        {
+                            throw new SocketException((int)SocketError.ConnectionReset);
+                        }
                         //将机器接受到的字节数组转换为人可以读懂的字符串
                         string strSRecMsg = Encoding.UTF8.GetString(arrServerRecMsg, 0, length);
                         if (!string.IsNullOrWhiteSpace(strSRecMsg))
@@ -242,10 +273,13 @@ namespace Velvirex.ConnectCore
                                 }
                             }
                         }
-                        var receive = clientConnectionItems.FirstOrDefault(t => t.Handle == socketServer.Handle);
-                        if (receive != null)
+                        lock (LockObj)
                         {
-                            receive.LastTime = GetCurrentTime();
+                            var receive = clientConnectionItems.FirstOrDefault(t => t.Handle == socketServer.Handle);
+                            if (receive != null)
+                            {
+                                receive.LastTime = GetCurrentTime();
+                            }
                         }
                     }
                     else
@@ -258,10 +292,13 @@ namespace Velvirex.ConnectCore
                 }
                 catch (Exception ex)
                 {
-                    var receive = clientConnectionItems.FirstOrDefault(t => t.Handle == socketServer.Handle);
-                    if (receive != null)
+                    lock (LockObj)
                     {
-                        clientConnectionItems.Remove(receive);
+                        var receive = clientConnectionItems.FirstOrDefault(t => t.Handle == socketServer.Handle);
+                        if (receive != null)
+                        {
+                            clientConnectionItems.Remove(receive);
+                        }
                     }
                     Log.E("Client Count:" + clientConnectionItems.Count);
                     Log.E("客户端" + socketServer.RemoteEndPoint + "已经中断连接" + "\r\n" + ex.Message + "\r\n" + ex.StackTrace + "\r\n");
@@ -329,8 +366,15 @@ namespace Velvirex.ConnectCore
         public void Dispose()
         {
             NFBD.NFBDHelper.Instance.StopNFBD();
-            Connection.Disconnect(false);
-            clientConnectionItems.Clear();
+            if (socketWatch != null)
+            {
+                socketWatch.Close();
+            }
+            CloseAllClients();
+            lock (LockObj)
+            {
+                clientConnectionItems.Clear();
+            }
         }
     }
 }
