@@ -33,7 +33,7 @@ namespace Velvirex.ConnectCore
     /// <summary>
     /// This is a singleton loopback server for the screen-casting helper. Outgoing frames are
     /// HEADER, then an Int32 SocketCode, then fields in the order the helper reads them. Writes are
-    /// not locked, so callers on different threads can interleave frames.
+    /// locked per frame, so callers on different threads do not interleave frames.
     /// </summary>
     public class LocalSocketServerHelper : IDisposable
     {
@@ -43,6 +43,7 @@ namespace Velvirex.ConnectCore
         private static readonly object obj = new object();
         private BinaryReader _reader;
         private BinaryWriter _writer;
+        private readonly object _writeLock = new object();
         private Thread _serverThread;
         private TcpClient _client = null;
         private bool _hasReceiveDisconnectAck = false;
@@ -143,7 +144,12 @@ namespace Velvirex.ConnectCore
                         // encode Int32. If the header does not match, the next four bytes are
                         // tried as a new header. No bytes are skipped one at a time, so the frame
                         // boundaries must stay intact.
-                        var header = ByteUtil.Bytes2String(_reader.ReadBytes(4));
+                        byte[] headerBytes = _reader.ReadBytes(4);
+                        if (headerBytes.Length < 4)
+                        {
+                            break;
+                        }
+                        var header = ByteUtil.Bytes2String(headerBytes);
                         if (!"CAST".Equals(header))
                         {
                             continue;
@@ -353,7 +359,14 @@ namespace Velvirex.ConnectCore
             // File.Delete does not throw when the file is missing, so this runs whether or not the
             // script was found.
             Thread.Sleep(1000);
-            File.Delete(AppDomain.CurrentDomain.BaseDirectory + "Cast//dele.bat");
+            try
+            {
+                File.Delete(AppDomain.CurrentDomain.BaseDirectory + "Cast//dele.bat");
+            }
+            catch (Exception e)
+            {
+                Log.E("DeleteFileForBat Error {0}", e);
+            }
         }
 
         private void CloseFileTransferDialog()
@@ -406,6 +419,7 @@ namespace Velvirex.ConnectCore
         }
         public void Disconnect()
         {
+            lock (_writeLock)
             try
             {
                 // This method has no connection check. If _writer is null or the socket is closed,
@@ -422,6 +436,7 @@ namespace Velvirex.ConnectCore
         {
             if (_client != null && _client.Connected && _writer != null)
             {
+                lock (_writeLock)
                 try
                 {
                     // The flag is cleared before the request goes out, so a response from an
@@ -457,6 +472,7 @@ namespace Velvirex.ConnectCore
             && _client.Connected
             && SupplyProperties.Instance.currentPhone.phoneIp != "")
             {
+                lock (_writeLock)
                 try
                 {
                     Log.D("send CMD_S2C_CAST");
@@ -499,6 +515,7 @@ namespace Velvirex.ConnectCore
         {
             if (_client != null && _client.Connected && _writer != null)
             {
+                lock (_writeLock)
                 try
                 {
 
@@ -527,6 +544,7 @@ namespace Velvirex.ConnectCore
 
             if (_client != null && _client.Connected && _writer != null)
             {
+                lock (_writeLock)
                 try
                 {
                     TccpExAbilityModel tccpExAbilityModel = new TccpExAbilityModel
@@ -556,6 +574,7 @@ namespace Velvirex.ConnectCore
             Log.D("SendConnectType {0}", SupplyProperties.Instance.currentPhone.connectType);
             if (_client != null && _client.Connected && _writer != null)
             {
+                lock (_writeLock)
                 try
                 {
 
@@ -599,6 +618,7 @@ namespace Velvirex.ConnectCore
         {
             if (_client != null && _client.Connected && _writer != null)
             {
+                lock (_writeLock)
                 try
                 {
                     Log.D("send CMD_S2C_DISPLAY_LOCK");
@@ -620,6 +640,7 @@ namespace Velvirex.ConnectCore
         {
             if (_client != null && _client.Connected && _writer != null)
             {
+                lock (_writeLock)
                 try
                 {
                     Log.D("send CMD_S2C_DISPLAY_SECURE");
@@ -641,6 +662,7 @@ namespace Velvirex.ConnectCore
         {
             if (_client != null && _client.Connected && _writer != null)
             {
+                lock (_writeLock)
                 try
                 {
 
@@ -664,6 +686,7 @@ namespace Velvirex.ConnectCore
             bool res = false;
             if (_client != null && _client.Connected && _writer != null)
             {
+                lock (_writeLock)
                 try
                 {
                     Log.D("send CMD_S2C_CLOSECASTWINDOW");
@@ -692,6 +715,7 @@ namespace Velvirex.ConnectCore
             Log.D($"SendReCast");
             if (_client != null && _client.Connected && _writer != null)
             {
+                lock (_writeLock)
                 try
                 {
                     Log.D("send CMD_S2C_RECAST");
@@ -714,6 +738,7 @@ namespace Velvirex.ConnectCore
         {
             if (_client != null && _client.Connected && _writer != null)
             {
+                lock (_writeLock)
                 try
                 {
                     Log.D("send CMD_S2C_CANCEL_FILE_TRANSFER_IN");
@@ -734,6 +759,7 @@ namespace Velvirex.ConnectCore
         {
             if (_client != null && _client.Connected && _writer != null)
             {
+                lock (_writeLock)
                 try
                 {
                     Log.D("send CMD_S2C_CANCEL_FILE_TRANSFER_OUT");
@@ -755,6 +781,7 @@ namespace Velvirex.ConnectCore
         {
             if (_client != null && _client.Connected && _writer != null)
             {
+                lock (_writeLock)
                 try
                 {
                     Log.D("send CMD_S2C_EXPAND");
@@ -777,6 +804,7 @@ namespace Velvirex.ConnectCore
 
             if (_client != null && _client.Connected && _writer != null)
             {
+                lock (_writeLock)
                 try
                 {
                     // The log text names EXPAND, but the code written is
@@ -799,6 +827,7 @@ namespace Velvirex.ConnectCore
         {
             if (_client != null && _client.Connected && _writer != null)
             {
+                lock (_writeLock)
                 try
                 {
                     Log.D("send CMD_S2C_MORRIR_TO_EXPAND");
@@ -820,6 +849,7 @@ namespace Velvirex.ConnectCore
         {
             if (_client != null && _client.Connected && _writer != null)
             {
+                lock (_writeLock)
                 try
                 {
                     // The log text is shared with SendMorrirToExpand, but this method writes
@@ -843,6 +873,7 @@ namespace Velvirex.ConnectCore
         {
             if (_client != null && _client.Connected && _writer != null)
             {
+                lock (_writeLock)
                 try
                 {
                     Log.D("send CMD_S2C_MORRIR_TO_EXPAND");
@@ -866,6 +897,7 @@ namespace Velvirex.ConnectCore
             bool res = false;
             if (_client != null && _client.Connected && _writer != null)
             {
+                lock (_writeLock)
                 try
                 {
                     Log.D("send CMD_C2S_AP_STATE");
@@ -890,6 +922,7 @@ namespace Velvirex.ConnectCore
         {
             if (_client != null && _client.Connected && _writer != null)
             {
+                lock (_writeLock)
                 try
                 {
                     Log.D("send CMD_S2C_MORRIR_TO_EXPAND");
@@ -918,6 +951,7 @@ namespace Velvirex.ConnectCore
         {
             if (_client != null && _client.Connected && _writer != null)
             {
+                lock (_writeLock)
                 try
                 {
                     Log.D("send CMD_S2C_SCREEN_INVOKE_CREATESCREEN");
@@ -949,6 +983,7 @@ namespace Velvirex.ConnectCore
         {
             if (_client != null && _client.Connected && _writer != null)
             {
+                lock (_writeLock)
                 try
                 {
                     Log.D("send CMD_S2C_SCREEN_INVOKE_RESETSCREENCONFIG");
@@ -976,6 +1011,7 @@ namespace Velvirex.ConnectCore
         {
             if (_client != null && _client.Connected && _writer != null)
             {
+                lock (_writeLock)
                 try
                 {
                     Log.D("send CMD_S2C_SCREEN_INVOKE_DESTROYSCREEN");
@@ -1002,6 +1038,7 @@ namespace Velvirex.ConnectCore
         {
             if (_client != null && _client.Connected && _writer != null)
             {
+                lock (_writeLock)
                 try
                 {
                     Log.D("send CMD_S2C_SCREEN_INVOKE_ROTATIONSCREEN");
@@ -1025,6 +1062,7 @@ namespace Velvirex.ConnectCore
         {
             if (_client != null && _client.Connected && _writer != null)
             {
+                lock (_writeLock)
                 try
                 {
                     Log.D("send CMD_S2C_SCREEN_INVOKE_PAUSESCREEN");
@@ -1047,6 +1085,7 @@ namespace Velvirex.ConnectCore
         {
             if (_client != null && _client.Connected && _writer != null)
             {
+                lock (_writeLock)
                 try
                 {
                     Log.D("send CMD_S2C_SCREEN_INVOKE_RESUMESCREEN");
@@ -1108,8 +1147,11 @@ namespace Velvirex.ConnectCore
                 // The flag is cleared before sending so that only an ack to this request ends the
                 // wait.
                 receivedRestartResponse = false;
-                _writer.Write(LocalSocketConstant.HEADER);
-                _writer.Write((int)SocketCode.CMD_INVOKE_RESTART);
+                lock (_writeLock)
+                {
+                    _writer.Write(LocalSocketConstant.HEADER);
+                    _writer.Write((int)SocketCode.CMD_INVOKE_RESTART);
+                }
                 WaitForReceivedRestartResponseAsync();
             }
         }
@@ -1118,6 +1160,7 @@ namespace Velvirex.ConnectCore
         {
             if (_client != null && _client.Connected && _writer != null)
             {
+                lock (_writeLock)
                 try
                 {
                     Log.D("send SendBackUpMsg");
