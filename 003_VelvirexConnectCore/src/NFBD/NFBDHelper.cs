@@ -87,6 +87,7 @@ namespace Velvirex.ConnectCore.NFBD
             catch (Exception exception)
             {
                 Log.E("Ble Error: " + exception.Message);
+                throw;
             }
             // Listeners subscribe to this helper's events rather than to _nfbd. The handlers
             // registered here forward each _nfbd event to them.
