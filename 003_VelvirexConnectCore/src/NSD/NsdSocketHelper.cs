@@ -495,13 +495,21 @@ namespace Velvirex.ConnectCore.NSD {
                     Log.DTag("Performance", "----- 连接超时 ip:{0}, port:{1}, retryCount:{2} -----", ip, port, retryCount);
                     client.Close();
                     ReleaseConnectTask(conTask);
-                    ReConnectSocketStart(ip, _port, ++retryCount);
+                    ReConnectSocketStart(ip, port, ++retryCount);
                     return;
                 }
 
                 Log.E("----- 连接成功 ip:{0}, port:{1}, retryCount:{2} -----", ip, port, retryCount);
                 Log.DTag("Performance", "----- 连接成功 ip:{0}, port:{1}, retryCount:{2} -----", ip, port, retryCount);
                 ReleaseConnectTask(conTask);
+
+                lock (NSDLock) {
+                    if (_ReconnectSocketThreadStop) {
+                        client.Close();
+                        return;
+                    }
+                    _ReconnectSocketThreadStop = true;
+                }
 
                 //连上之后关掉NSD
                 if (null != _ReleasensdHelper) {
