@@ -75,8 +75,8 @@ namespace Velvirex.ConnectCore.NSD
         public event ScanQrCodeSuccessEvent ScanQrCodeSuccess;
 
         /// <summary>
-        /// The search handler is subscribed once, at construction. After ReleaseNsd unsubscribes
-        /// it, later searches on this instance no longer reach Instance_OnNsdSearchedSuccess.
+        /// The search handler is subscribed at construction. After ReleaseNsd unsubscribes
+        /// it, NsdSearchStartRun subscribes it again for each later search on this instance.
         /// </summary>
         private NsdUSBHelper() {
             _nsdHelper = NsdHelper.NewInstantce();
@@ -104,6 +104,8 @@ namespace Velvirex.ConnectCore.NSD
         {
             // 连接新的才置位
             _hasSearchTargetNsd = false;
+            _nsdHelper.OnNsdSearchedSuccess -= Instance_OnNsdSearchedSuccess;
+            _nsdHelper.OnNsdSearchedSuccess += Instance_OnNsdSearchedSuccess;
             _nsdHelper.Search("meldaria_interconnect_service");
         }
 
