@@ -263,15 +263,14 @@ namespace Velvirex.ConnectCore.P2PConnect
         private void OperationsQueueTryDequeue(WiFiDirectAdvertisementPublisherStatus status)
         {
             // Queue elements are WiFiDirectAdvertisementPublisherStatus values; the loop drops the
-            // head plus any following entries equal to status, but it also dequeues the first
-            // different entry it reaches, so that entry is consumed before ExecuteOperationsQueue
-            // looks at the queue.
+            // head plus any following entries equal to status, and leaves the first different
+            // entry queued for ExecuteOperationsQueue.
             if (OperationsQueue.Count > 0) {
                 WiFiDirectAdvertisementPublisherStatus dequeueOutput;
                 do
                 {
                     //try to clear all next same status operation to avoid repeat same operation
-                } while (OperationsQueue.TryDequeue(out dequeueOutput) && dequeueOutput == status);
+                } while (OperationsQueue.TryDequeue(out dequeueOutput) && OperationsQueue.TryPeek(out dequeueOutput) && dequeueOutput == status);
 
                 ExecuteOperationsQueue();
             }
@@ -392,8 +391,11 @@ namespace Velvirex.ConnectCore.P2PConnect
                 // The first WiFiDirectDevice per id is kept; a repeat request from the same id
                 // replaces _wiFiDirectDevice but not the dictionary entry, and the new object is
                 // not disposed by DisconnectAllConnect.
-                if (!ConnectDirectIDList.ContainsKey(connectionRequest.DeviceInformation.Id))
-                    ConnectDirectIDList.Add(connectionRequest.DeviceInformation.Id, wfdDevice);
+                lock (ConnectDirectIDList)
+                {
+                    if (!ConnectDirectIDList.ContainsKey(connectionRequest.DeviceInformation.Id))
+                        ConnectDirectIDList.Add(connectionRequest.DeviceInformation.Id, wfdDevice);
+                }
 
                 _wiFiDirectDevice.ConnectionStatusChanged += OnConnectionStatusChanged;
             }
@@ -418,9 +420,12 @@ namespace Velvirex.ConnectCore.P2PConnect
                 case WiFiDirectConnectionStatus.Disconnected:
                     // The list is keyed by DeviceInformation.Id but removal uses sender.DeviceId,
                     // so removal works only when the two ids match.
-                    if (ConnectDirectIDList.ContainsKey(sender.DeviceId))
+                    lock (ConnectDirectIDList)
                     {
-                        ConnectDirectIDList.Remove(sender.DeviceId);
+                        if (ConnectDirectIDList.ContainsKey(sender.DeviceId))
+                        {
+                            ConnectDirectIDList.Remove(sender.DeviceId);
+                        }
                     }
                     // Only the device recorded as the current phone makes the local socket server
                     // send a disconnect.
@@ -530,14 +535,18 @@ namespace Velvirex.ConnectCore.P2PConnect
         public void DisconnectAllConnect()
         {
             Log.DP2p("NFBDP2pConnectPhase Disconnect");
-            // Not synchronized with HandleConnectionRequestAsync; a connection added during this
-            // loop makes the Dictionary enumerator throw.
-            foreach (KeyValuePair<string, WiFiDirectDevice> kVal in ConnectDirectIDList)
+            // The list is copied and cleared under its lock, and the devices are disposed from the copy.
+            List<KeyValuePair<string, WiFiDirectDevice>> snapshot;
+            lock (ConnectDirectIDList)
+            {
+                snapshot = new List<KeyValuePair<string, WiFiDirectDevice>>(ConnectDirectIDList);
+                ConnectDirectIDList.Clear();
+            }
+            foreach (KeyValuePair<string, WiFiDirectDevice> kVal in snapshot)
             {
                 if (kVal.Value != null)
                     kVal.Value.Dispose();
             }
-            ConnectDirectIDList.Clear();
 
         }
 
