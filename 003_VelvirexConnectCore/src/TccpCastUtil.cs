@@ -16,7 +16,7 @@ namespace Velvirex.ConnectCore
         static Process process=null;
         /// <summary>
         /// Volatile because the start-state reply sets it on another thread while the wait loop
-        /// polls it. Nothing shown resets it, so once true the wait returns at once.
+        /// polls it. SendGetStartState resets it to false before each start-state query.
         /// </summary>
         public static volatile bool receivedGetStartStateResponse = false;
 
