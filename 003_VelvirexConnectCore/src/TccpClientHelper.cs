@@ -220,7 +220,10 @@ namespace Velvirex.ConnectCore
                                     KickDog();
                                 }
                             }
-                            SupplyProperties.Instance.currentPhone.contents = tccpExAbilityModel.contents;
+                            if (tccpExAbilityModel != null)
+                            {
+                                SupplyProperties.Instance.currentPhone.contents = tccpExAbilityModel.contents;
+                            }
                             SendExAbilityResponse();
 
                         }
@@ -441,8 +444,9 @@ namespace Velvirex.ConnectCore
             Log.DTccp("TccpClientRun 等待手机socket消息");
 
             var reader = (BinaryReader)obj;
+            var tcpClient = this._tcpClient;
 
-            while (this._tcpClient.Connected)
+            while (tcpClient.Connected)
             {
                 
                 TccpCommonRequestParseResult tccpCommonRequestParseResult = TccpReceiverUtil.TccpCommonProtocolParser(reader);
@@ -477,7 +481,10 @@ namespace Velvirex.ConnectCore
                                 KickDog();
                             }
                         }
-                        SupplyProperties.Instance.currentPhone.contents = tccpExAbilityModel.contents;
+                        if (tccpExAbilityModel != null)
+                        {
+                            SupplyProperties.Instance.currentPhone.contents = tccpExAbilityModel.contents;
+                        }
                         SendExAbilityResponse();
                     }
                     else if (TccpReceiverUtil.IsRequestCodeMatch(tccpCommonRequestParseResult.requestCode, TCCPConstant.REQUEST_CODE_SDK_PORT))
