@@ -233,6 +233,11 @@ namespace Velvirex.ConnectCore.USB
                     }
                 } 
             }
+            if (string.IsNullOrWhiteSpace(IPAddress))
+            {
+                Log.DTag("直连", "StopSocketConnect");
+                return;
+            }
             // The local IP is the first IPv4 address of this host name, not necessarily the USB
             // adapter's. It stays null if the host has no IPv4 address.
             if (string.IsNullOrWhiteSpace(P2PLocalIp))
