@@ -116,7 +116,13 @@ namespace Velvirex.ConnectCore.gRpc
                     if (dataFlag == 0x00)
                     {
                         // 停止订阅
-                        _activeStreams.TryRemove(request, out _);
+                        foreach (var kvp in _activeStreams)
+                        {
+                            if (kvp.Key.Address == request.Address)
+                            {
+                                _activeStreams.TryRemove(kvp.Key, out _);
+                            }
+                        }
                         Log.D("Subscription stopped for Address: " + request.Address);
                         break;
                     }
