@@ -61,7 +61,7 @@ namespace Velvirex.ConnectCore.mDNS
         {
             try
             {
-                _serviceDiscovery?.QueryServiceInstances(_serviceType);
+                _serviceDiscovery?.QueryServiceInstances(serviceType);
             }
             catch (Exception ex)
             {
