@@ -4,6 +4,7 @@ using MQTTnet.Packets;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -147,7 +148,11 @@ namespace Velvirex.CommunicatingModule.LinkCom
                             Task.Delay(1000).Wait();
                             // The id is looked up again on every pass so that a reply arriving
                             // between passes ends the resending.
-                            MsgProperty property = propertyIDList.FirstOrDefault(p => p.id.Equals(id));
+                            MsgProperty property;
+                            lock (propertyIDList)
+                            {
+                                property = propertyIDList.FirstOrDefault(p => p.id.Equals(id));
+                            }
                             if (property != null && resultID > 0)
                             {
                                 // Resends always go to the properties topic, whatever topic the
@@ -277,9 +282,8 @@ namespace Velvirex.CommunicatingModule.LinkCom
                 if (packet.method.Equals("property.postReply")) {
                     MsgProperty property = propertyIDList.FirstOrDefault(p => p.id.Equals(packet.id));
                     if (property != null) {
-                        // TryTake removes an arbitrary element from the bag, not necessarily the
-                        // one found for packet.id.
-                        propertyIDList.TryTake(out property);
+                        // Only the entry found for packet.id is removed; the others are put back.
+                        RemoveProperty(property);
                     }
                 }
                 propertiesReplyMsgEvent?.Invoke(packet);
@@ -329,6 +333,23 @@ namespace Velvirex.CommunicatingModule.LinkCom
 
         private static MqttLinkCom _instance = null;
         private static readonly object obj = new object();
+
+        private void RemoveProperty(MsgProperty target)
+        {
+            lock (propertyIDList)
+            {
+                List<MsgProperty> others = new List<MsgProperty>();
+                MsgProperty taken;
+                while (propertyIDList.TryTake(out taken) && !ReferenceEquals(taken, target))
+                {
+                    others.Add(taken);
+                }
+                foreach (MsgProperty other in others)
+                {
+                    propertyIDList.Add(other);
+                }
+            }
+        }
 
         private class MsgProperty
         {
