@@ -489,21 +489,21 @@ namespace AppHubUsers
                     uint lpType = 0;
                     //  禁用文件系统反射
                     IntPtr ptr = new IntPtr();
-                    // Redirection is reverted below even when disabling fails. In that case ptr
-                    // stays zero and no registry read takes place, so the method returns an empty
-                    // string.
-                    if (Wow64DisableWow64FsRedirection(ref ptr))
-                    {
-                        //  打开注册表键
-                        RegOpenKeyEx(hKey, subKeyName, 0, registryRight, out hTargetKey);
-                        // 反射关闭
-                        RegDisableReflectionKey(hTargetKey);
+                    // The registry is read whether or not disabling succeeds, and redirection is
+                    // reverted only when it was disabled.
+                    bool redirectionDisabled = Wow64DisableWow64FsRedirection(ref ptr);
+                    //  打开注册表键
+                    RegOpenKeyEx(hKey, subKeyName, 0, registryRight, out hTargetKey);
+                    // 反射关闭
+                    RegDisableReflectionKey(hTargetKey);
 
-                        RegQueryValueEx(hTargetKey, keyName, 0, out lpType, lpData, ref lpcbData);
-                        // 反射开启
-                        RegEnableReflectionKey(hTargetKey);
+                    RegQueryValueEx(hTargetKey, keyName, 0, out lpType, lpData, ref lpcbData);
+                    // 反射开启
+                    RegEnableReflectionKey(hTargetKey);
+                    if (redirectionDisabled)
+                    {
+                        Wow64RevertWow64FsRedirection(ptr);
                     }
-                    Wow64RevertWow64FsRedirection(ptr);
 
                     return lpData.ToString().Trim();
                 }
