@@ -208,29 +208,36 @@ namespace ObreRen.ViewModel
         /// </summary>
         private void SetGWForBat()
         {
-            string remoteIp = Convert.ToString(App.P2P_REMOTE_IP);
-            // Only a string that parses as an IP address is written into the batch command line.
-            // Otherwise SetGW.bat is neither rewritten nor run, but setroute.bat below still runs.
-            if (IPAddress.TryParse(remoteIp, out _))
+            try
             {
-                // The file is overwritten on every open, so it always holds the latest remote
-                // address.
-                File.WriteAllText(AppDomain.CurrentDomain.BaseDirectory + "SetGW.bat",
-                       "@echo \n setGW8.exe    "  + remoteIp);
-                RunBat(AppDomain.CurrentDomain.BaseDirectory + "SetGW.bat");
+                string remoteIp = Convert.ToString(App.P2P_REMOTE_IP);
+                // Only a string that parses as an IP address is written into the batch command line.
+                // Otherwise SetGW.bat is neither rewritten nor run, but setroute.bat below still runs.
+                if (IPAddress.TryParse(remoteIp, out _))
+                {
+                    // The file is overwritten on every open, so it always holds the latest remote
+                    // address.
+                    File.WriteAllText(AppDomain.CurrentDomain.BaseDirectory + "SetGW.bat",
+                           "@echo \n setGW8.exe    "  + remoteIp);
+                    RunBat(AppDomain.CurrentDomain.BaseDirectory + "SetGW.bat");
+                }
+                RunBat(AppDomain.CurrentDomain.BaseDirectory + "setroute.bat");
+                // The fixed 5 s pause comes after the scripts have exited, because RunBat blocks. The
+                // final message therefore arrives at least 5 s after the toggle.
+                Thread.Sleep(5000);
+                // Messenger recipients run synchronously on the calling thread, so the send is
+                // marshalled to the UI thread.
+                Application.Current.Dispatcher.Invoke(() =>
+                {
+                    KeyValuePair<PhoneWindowConstant.KEY_CODE, int> ApEnbledInvoke =
+                                    new KeyValuePair<PhoneWindowConstant.KEY_CODE, int>(PhoneWindowConstant.KEY_CODE.APENABLED, 1);
+                    Messenger.Default.Send(ApEnbledInvoke, "key_event");
+                });
             }
-            RunBat(AppDomain.CurrentDomain.BaseDirectory + "setroute.bat");
-            // The fixed 5 s pause comes after the scripts have exited, because RunBat blocks. The
-            // final message therefore arrives at least 5 s after the toggle.
-            Thread.Sleep(5000);
-            // Messenger recipients run synchronously on the calling thread, so the send is
-            // marshalled to the UI thread.
-            Application.Current.Dispatcher.Invoke(() =>
+            catch (System.Exception e)
             {
-                KeyValuePair<PhoneWindowConstant.KEY_CODE, int> ApEnbledInvoke =
-                                new KeyValuePair<PhoneWindowConstant.KEY_CODE, int>(PhoneWindowConstant.KEY_CODE.APENABLED, 1);
-                Messenger.Default.Send(ApEnbledInvoke, "key_event");
-            });
+                Log.E("启动SetGWForBat进程异常: {0}", e);
+            }
         }
 
         /// <summary>
