@@ -22,6 +22,8 @@ namespace VelroRen.Module.FilesTransfer
         FileTransferHandler fileTransferHandler = new FileTransferHandler(false);
 
         private static object FileTransferLock = new object();
+
+        private bool closeHandlerAdded;
         
         /// <summary>
         /// The work is queued on the caller's synchronization context, so this must be called from
@@ -31,12 +33,15 @@ namespace VelroRen.Module.FilesTransfer
         {
             Task.Factory.StartNew(() =>
             {
-                // A new close handler is added on every transfer. After several transfers, one
-                // close raises OnClose several times.
-                fileTransferHandler.OnClose += () =>
+                // The close handler is added once, on the first transfer.
+                if (!closeHandlerAdded)
                 {
-                    OnClose?.Invoke();
-                };
+                    closeHandlerAdded = true;
+                    fileTransferHandler.OnClose += () =>
+                    {
+                        OnClose?.Invoke();
+                    };
+                }
                 fileTransferHandler.clearList();
                 Log.D(string.Format("当前文件数量 {0}", fileInfo.contents.Count));
                 string currStorageFolder = BasePath + "\\" + fileName + "\\";
