@@ -88,10 +88,15 @@ namespace VelroRen.Module.FilesTransfer.TransferMessageBox
 
             r2.Text = TransuccessFilenums.ToString();
 
+            string template = App.CurrentApp.LanguageManager.GetLangString("CopyMessage");
+            bool countFirst = template.IndexOf("{1}") < template.IndexOf("{0}");
+            Inline first = countFirst ? (Inline)r2 : new Run(Phonename.ToString());
+            Inline second = countFirst ? (Inline)new Run(Phonename.ToString()) : r2;
+
             msgBox.Message.Inlines.Add(substr[0].ToString());
-            msgBox.Message.Inlines.Add(Phonename.ToString());
+            msgBox.Message.Inlines.Add(first);
             msgBox.Message.Inlines.Add(substr[1].ToString());
-            msgBox.Message.Inlines.Add(r2);
+            msgBox.Message.Inlines.Add(second);
             msgBox.Message.Inlines.Add(substr[2].ToString());
 
             msgBox.Activate();
@@ -119,10 +124,15 @@ namespace VelroRen.Module.FilesTransfer.TransferMessageBox
 
             r2.Text = TransuccessFilenums.ToString();
 
+            string template = App.CurrentApp.LanguageManager.GetLangString("CopyMessage");
+            bool countFirst = template.IndexOf("{1}") < template.IndexOf("{0}");
+            Inline first = countFirst ? (Inline)r2 : new Run(Phonename.ToString());
+            Inline second = countFirst ? (Inline)new Run(Phonename.ToString()) : r2;
+
             msgBox.Message.Inlines.Add(substr[0].ToString());
-            msgBox.Message.Inlines.Add(Phonename.ToString());
+            msgBox.Message.Inlines.Add(first);
             msgBox.Message.Inlines.Add(substr[1].ToString());
-            msgBox.Message.Inlines.Add(r2);
+            msgBox.Message.Inlines.Add(second);
             msgBox.Message.Inlines.Add(substr[2].ToString());
             msgBox.Activate();
             msgBox.Show();
