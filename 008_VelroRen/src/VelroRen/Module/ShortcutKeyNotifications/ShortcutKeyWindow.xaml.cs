@@ -62,8 +62,7 @@ namespace VelroRen.Module.ShortcutKeyNotifications
             // characters; the box text comes only from the global hook.
             this.KeyDown += new System.Windows.Input.KeyEventHandler(TextBox_PreviewKeyDown);
 
-            // Stays true until the close button resets it, so closing the window another way
-            // leaves it set.
+            // Stays true until the window closes, by any means, and OnClosed resets it.
             App.isShortcutSeting = true;
             BasicOperation.IsChecked = true;
 
@@ -205,10 +204,19 @@ namespace VelroRen.Module.ShortcutKeyNotifications
         private void WindowClose_Click(object sender, RoutedEventArgs e)
         {
             Close();
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            base.OnClosed(e);
             stopListen();
             // Writes the in-memory table back to the file for every shortcut.
             ShortcutKeyLists.Instance.SaveKey();
             App.isShortcutSeting = false;
+            if (shortcutKeyWindow == this)
+            {
+                shortcutKeyWindow = null;
+            }
         }
 
         //窗体拖动
