@@ -22,6 +22,8 @@ namespace VelroRen.Module.TCCP.FileTransfer
         private static readonly object obj = new object();
         // 发送文件列表
         private readonly Queue<SendTask> sendQueue = new Queue<SendTask>();
+        // 保护 sendQueue 与 hasSendTask
+        private readonly object queueLock = new object();
 
         private const int WAIT_PROGRESS_TIME = 5;
         private int CountDownCount = WAIT_PROGRESS_TIME;
@@ -106,19 +108,28 @@ namespace VelroRen.Module.TCCP.FileTransfer
         }
         public void TransferStart(string[] fileList, uint videoPort)
         {
-            // This must be read before enqueueing, or the queue is never empty here.
-            bool isFirstSendTask = sendQueue.Count == 0 && !hasSendTask;
-
-            foreach (string file in fileList)
+            bool isFirstSendTask;
+            lock (queueLock)
             {
-                Log.D("----------- 入发送队列 ------------");
-                Log.D("path:{0}, port:{1}", file, videoPort);
-                SendTask task = new SendTask(file, videoPort);
-                // SendFile runs here for every file before the dialog is shown. Later steps only
-                // track completions.
-                TccpLibHelper.Instance.SendFile(task.path, task.videoPort, 0, 0);
+                // This must be read before enqueueing, or the queue is never empty here.
+                isFirstSendTask = sendQueue.Count == 0 && !hasSendTask;
 
-                sendQueue.Enqueue(task);
+                foreach (string file in fileList)
+                {
+                    Log.D("----------- 入发送队列 ------------");
+                    Log.D("path:{0}, port:{1}", file, videoPort);
+                    SendTask task = new SendTask(file, videoPort);
+                    // SendFile runs here for every file before the dialog is shown. Later steps only
+                    // track completions.
+                    TccpLibHelper.Instance.SendFile(task.path, task.videoPort, 0, 0);
+
+                    sendQueue.Enqueue(task);
+                }
+
+                if (isFirstSendTask)
+                {
+                    ExecuteSendTask();
+                }
             }
 
             if (isFirstSendTask)
@@ -128,7 +139,6 @@ namespace VelroRen.Module.TCCP.FileTransfer
                 {
                     TransferMessageBoxHelper.Instance.Show(IN_OR_OUT.IN, fileList.Length);
                 });
-                ExecuteSendTask();
             }
             else
             {
@@ -168,7 +178,16 @@ namespace VelroRen.Module.TCCP.FileTransfer
 
         private void ExecuteNextTask()
         {
-            if (ExecuteSendTask())
+            bool hasNext;
+            lock (queueLock)
+            {
+                hasNext = ExecuteSendTask();
+                if (!hasNext)
+                {
+                    hasSendTask = false;
+                }
+            }
+            if (hasNext)
             {
                 Log.D("执行下一个发送任务");
                 Application.Current.Dispatcher.Invoke(() =>
@@ -181,16 +200,24 @@ namespace VelroRen.Module.TCCP.FileTransfer
                 Log.D("已经没有发送任务");
                 Application.Current.Dispatcher.Invoke(() =>
                 {
-                    TransferMessageBoxHelper.Instance.Dismiss(IN_OR_OUT.IN);
+                    lock (queueLock)
+                    {
+                        if (!hasSendTask && sendQueue.Count == 0)
+                        {
+                            TransferMessageBoxHelper.Instance.Dismiss(IN_OR_OUT.IN);
+                        }
+                    }
                 });
-                hasSendTask = false;
             }
         }
         public void ClearAllTasks()
         {
             Log.D("清除所有发送任务");
-            hasSendTask = false;
-            sendQueue.Clear();
+            lock (queueLock)
+            {
+                hasSendTask = false;
+                sendQueue.Clear();
+            }
 
             Application.Current.Dispatcher.Invoke(() =>
             {
