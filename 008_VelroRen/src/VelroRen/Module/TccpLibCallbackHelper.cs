@@ -436,7 +436,7 @@ namespace VelroRen.Module
         private void StopPlayCb(int port)
         {
             Log.DTccp("StopPlayCb port:{0}", port);
-            OnStopPlayCallbackCallbackEven(port);
+            OnStopPlayCallbackCallbackEven?.Invoke(port);
 
         }
 
