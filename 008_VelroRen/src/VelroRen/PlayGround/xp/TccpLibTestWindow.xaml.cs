@@ -34,7 +34,9 @@ namespace VelroRen.PlayGround.xp
             if (WindowState == WindowState.Maximized)
             {
                 // SizeChanged can fire more than once while maximized, and each time builds a
-                // fresh pair; earlier bars stay referenced only through Owner.
+                // fresh pair; any earlier pair is closed first.
+                this.fullScreenToolbar?.Close();
+                this.fullScreenBottombar?.Close();
                 this.fullScreenToolbar = new FullScreenToolbar(true) { Owner = this };
                 this.fullScreenToolbar.Show();
 
