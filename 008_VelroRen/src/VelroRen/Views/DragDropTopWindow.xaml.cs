@@ -156,8 +156,14 @@ namespace VelroRen.Views
 				DragDrop.DoDragDrop(this, data, DragDropEffects.Move);
 
 				// The short sleep gives the watcher time to report the Created event before it is
-				// disposed.
+				// disposed; once the marker has left the temp folder, the Created event is awaited
+				// for up to a second.
 				Thread.Sleep(20);
+				if (!File.Exists(dragWatcher.DradSourceFullName))
+				{
+					SpinWait.SpinUntil(() => dragWatcher.IsDropping, 1000);
+				}
+				Thread.MemoryBarrier();
 				dragWatcher.Dispose();
 
 				layer.Remove(myAdornment);
@@ -387,8 +393,9 @@ namespace VelroRen.Views
 		/// </summary>
 		private void FileWatcherCreated(object sender, FileSystemEventArgs args)
 		{
-			IsDropping = true;
 			DropPath = args.FullPath;
+			Thread.MemoryBarrier();
+			IsDropping = true;
 		}
 
 		public void Dispose()
