@@ -38,7 +38,8 @@ namespace VelroRen.Views
 
 			InitViewModel(viewModel);
 
-			SystemEvents.DisplaySettingsChanging += SystemEvents_DisplaySettingsChanging;
+			SystemEvents.DisplaySettingsChanged += SystemEvents_DisplaySettingsChanged;
+			Closed += (s, e) => SystemEvents.DisplaySettingsChanged -= SystemEvents_DisplaySettingsChanged;
 			// Sizing needs a handle-backed screen lookup, so it runs after InitializeComponent.
 			InitCurrentSize(ScreenHelper.GetCurrentScale());
 
@@ -124,7 +125,7 @@ namespace VelroRen.Views
 		}
 
 		// 监听系统分辨率的改变
-		private void SystemEvents_DisplaySettingsChanging(object sender, EventArgs e)
+		private void SystemEvents_DisplaySettingsChanged(object sender, EventArgs e)
 		{
 			InitCurrentSize(ScreenHelper.GetCurrentDpiScaleByWidth());
 		}
