@@ -37,7 +37,8 @@ namespace VelroRen.Views
 			{
 				FlowDirection = FlowDirection.RightToLeft;
 			}
-			SystemEvents.DisplaySettingsChanging += SystemEvents_DisplaySettingsChanging;
+			SystemEvents.DisplaySettingsChanged += SystemEvents_DisplaySettingsChanged;
+			Closed += (s, args) => SystemEvents.DisplaySettingsChanged -= SystemEvents_DisplaySettingsChanged;
 			InitCurrentSize(ScreenHelper.GetCurrentScale());
 			InitViewModel(viewModel);
 			// Requires a non-null view model; with null this line throws because InitViewModel
@@ -174,7 +175,7 @@ namespace VelroRen.Views
 			Top = 0;
 		}
 
-		private void SystemEvents_DisplaySettingsChanging(object sender, EventArgs e)
+		private void SystemEvents_DisplaySettingsChanged(object sender, EventArgs e)
 		{
 			InitCurrentSize(ScreenHelper.GetCurrentDpiScaleByWidth());
 		}
