@@ -153,7 +153,7 @@ namespace VelroRen.Views
             InitViewModel();
             _viewModel.port = port;
 
-            SystemEvents.DisplaySettingsChanging += SystemEvents_DisplaySettingsChanging;
+            SystemEvents.DisplaySettingsChanged += SystemEvents_DisplaySettingsChanged;
 
             Loaded += PhoneWindow_Loaded;
             Activated += PhoneWindow2_Activated;
@@ -1167,6 +1167,10 @@ namespace VelroRen.Views
             TccpLibCallbackHelper.Instance.OnDragEventCallback -= OnDragEventCallback;
             TccpLibCallbackHelper.Instance.OnToggleDisplayStateChangeCallback -= OnToggleDisplayStateChangeCallback;
             SocketOperations.Instance.displayStateChangeEvent -= OnToggleDisplayStateChangeCallback;
+            TccpLibCallbackHelper.Instance.OnSceneChangeCallback -= OnSceneChangeCallback;
+            SocketOperations.Instance.onOpenApResultCallbackEvent -= OnOpenApResultCallback;
+            TccpLibCallbackHelper.Instance.OnSetOnVideoConfigChangeCallback -= Instance_OnSetOnVideoConfigChangeCallback;
+            TccpLibCallbackHelper.Instance.OnStopPlayCallbackCallbackEven -= Instance_OnStopPlayCallbackCallbackEven;
 
             if (isMainCastingWindow)
             {
@@ -1190,9 +1194,9 @@ namespace VelroRen.Views
             }
         }
 
-        private void SystemEvents_DisplaySettingsChanging(object sender, EventArgs e)
+        private void SystemEvents_DisplaySettingsChanged(object sender, EventArgs e)
         {
-            Log.DTccp("SystemEvents_DisplaySettingsChanging");
+            Log.DTccp("SystemEvents_DisplaySettingsChanged");
             GetBasicSize();
         }
 
@@ -1371,6 +1375,7 @@ namespace VelroRen.Views
         private void PhoneWindow2_Closed(object sender, EventArgs e)
         {
             Log.ETccp("----- 关闭 video port:{0}", (uint)castingPort);
+            SystemEvents.DisplaySettingsChanged -= SystemEvents_DisplaySettingsChanged;
             // The host is disposed before and after the native preview is closed; the second call
             // comes after the dictionary entries are removed.
             FormHost?.Dispose();
