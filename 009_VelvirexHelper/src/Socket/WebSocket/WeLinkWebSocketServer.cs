@@ -62,6 +62,10 @@ namespace Velvirex.Helper.Socket.WebSocket
                     }
                 }
             }
+            catch (Exception ex)
+            {
+                Log.ETag(TAG, $"Server error: {ex.Message}");
+            }
             finally
             {
                 if (_isRunning)
@@ -127,7 +131,15 @@ namespace Velvirex.Helper.Socket.WebSocket
                 try
                 {
                     int bytesRead = await stream.ReadAsync(buffer, 0, buffer.Length);
-                    string request = Encoding.UTF8.GetString(buffer, 0, bytesRead);
+                    int totalRead = bytesRead;
+                    while (bytesRead > 0 && Encoding.UTF8.GetString(buffer, 0, totalRead).IndexOf("\r\n\r\n", StringComparison.Ordinal) < 0)
+                    {
+                        if (totalRead == buffer.Length)
+                            Array.Resize(ref buffer, buffer.Length * 2);
+                        bytesRead = await stream.ReadAsync(buffer, totalRead, buffer.Length - totalRead);
+                        totalRead += bytesRead;
+                    }
+                    string request = Encoding.UTF8.GetString(buffer, 0, totalRead);
                     // 判断是否为HTTP请求
                     if (request.Contains("Upgrade: websocket"))
                     {
@@ -215,14 +227,20 @@ namespace Velvirex.Helper.Socket.WebSocket
                             if (payloadLength == 126)
                             {
                                 if (bytesInBuffer - offset < 2)
+                                {
+                                    offset = frameStart;
                                     break; // Wait for more data
+                                }
                                 payloadLength = BitConverter.ToUInt16(new byte[] { buffer[offset + 1], buffer[offset] }, 0);
                                 offset += 2;
                             }
                             else if (payloadLength == 127)
                             {
                                 if (bytesInBuffer - offset < 8)
+                                {
+                                    offset = frameStart;
                                     break; // Wait for more data
+                                }
                                 long extendedLength = BitConverter.ToInt64(new byte[] { buffer[offset + 7], buffer[offset + 6], buffer[offset + 5], buffer[offset + 4], buffer[offset + 3], buffer[offset + 2], buffer[offset + 1], buffer[offset] }, 0);
                                 if (extendedLength < 0 || extendedLength > buffer.Length)
                                 {
@@ -240,7 +258,10 @@ namespace Velvirex.Helper.Socket.WebSocket
                             }
                             // 检查是否有足够的数据来处理负载
                             if (bytesInBuffer - offset < (mask ? 4 : 0) + payloadLength)
+                            {
+                                offset = frameStart;
                                 break; // Wait for more data
+                            }
                                        // 解掩码（如果需要）
                             byte[] maskingKey = new byte[4];
                             if (mask)
@@ -272,6 +293,11 @@ namespace Velvirex.Helper.Socket.WebSocket
                                     else
                                     {
                                         messageBuffer = payloadData;
+                                    }
+                                    if (fin)
+                                    {
+                                        EchoWebSocketMessageAsync(sessionId, stream, messageBuffer, messageBuffer.Length);
+                                        messageBuffer = null;
                                     }
                                     break;
                                 case 0x1: // 文本帧：OpCode = 0x1
