@@ -445,8 +445,8 @@ namespace Velvirex.Helper.TCCP
             {
                 byte[] mediaTypeByte = br.ReadBytes(1);//控制是否为声音 还是什么 0是  
                 Log.DTccp("media type is {0}", ByteUtil.ByteArrayInHexString(mediaTypeByte));
-                // On a type mismatch it returns null after reading only the type byte, so the
-                // remaining bytes of that frame stay in the stream.
+                // On a type mismatch it reads past the rest of that frame and returns null, so the
+                // next frame starts aligned.
                 if (ByteUtil.Byte1ToInt(mediaTypeByte) != mediaType)
                 {
                     // The first 10 consecutive mismatches go to the ETccpCb log and later ones to
@@ -458,6 +458,14 @@ namespace Velvirex.Helper.TCCP
                     else
                     {
                         Log.ETccp("media type error, skip");
+                    }
+                    br.ReadBytes(4);
+                    int skipLength = ByteUtil.Bytes4ToIntBigEndian(br.ReadBytes(4));
+                    if (skipLength >= 0)
+                    {
+                        br.ReadBytes(1);
+                        ReadBodyBytes(br, skipLength);
+                        br.ReadBytes(1);
                     }
                     return null;
                 }
