@@ -159,15 +159,22 @@ namespace Velvirex.Helper.TCCP
             name = string.IsNullOrWhiteSpace(name) ? "Unknown" : name;
             string deviceName = name.Substring(0, name.Length >= kMaxLengthOfDeviceModel ? kMaxLengthOfDeviceModel : name.Length);
 
-            string ourBluetoothMac = ByteUtil.ConvertByteArrayToStringInHex(BluetoothUtil.ConvertToBluetoothAddressBytes(await BluetoothUtil.GetBluetoothAddressAsync()), ":", true);
+            try
+            {
+                string ourBluetoothMac = ByteUtil.ConvertByteArrayToStringInHex(BluetoothUtil.ConvertToBluetoothAddressBytes(await BluetoothUtil.GetBluetoothAddressAsync()), ":", true);
 
-            TccpConnectConfirmModel connectConfirmModel = new TccpConnectConfirmModel(brandName, deviceName, ourBluetoothMac);
+                TccpConnectConfirmModel connectConfirmModel = new TccpConnectConfirmModel(brandName, deviceName, ourBluetoothMac);
 
-            byte[] configData = ByteUtil.String2Bytes(JsonUtil.Serialize<TccpConnectConfirmModel>(connectConfirmModel));
+                byte[] configData = ByteUtil.String2Bytes(JsonUtil.Serialize<TccpConnectConfirmModel>(connectConfirmModel));
 
-            byte[] sendData = TccpReceiverUtil.RequestMaker(TCCPConstant.REQUEST_CODE_CONNECT_CONFIRM, configData);
+                byte[] sendData = TccpReceiverUtil.RequestMaker(TCCPConstant.REQUEST_CODE_CONNECT_CONFIRM, configData);
 
-            writer.Write(sendData);
+                writer.Write(sendData);
+            }
+            catch (Exception ex)
+            {
+                Log.E("Unexpected error: {0}", ex.Message);
+            }
 
         }//换成TCCP通用请求格式
 
