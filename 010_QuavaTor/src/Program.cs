@@ -75,7 +75,17 @@ namespace QuavaTor
             {
                 if (ps.Id != t_process.Id)
                 {
-                    if (ps.MainModule.FileName == t_process.MainModule.FileName)
+                    string runFileName;
+                    try
+                    {
+                        runFileName = ps.MainModule.FileName;
+                    }
+                    catch (Exception ex)
+                    {
+                        Console.WriteLine("读取进程路径失败: " + ex.Message);
+                        continue;
+                    }
+                    if (runFileName == t_process.MainModule.FileName)
                     {
                         string runProcessUserName = GetProcessUserName(ps);
                         if (userName == runProcessUserName)
