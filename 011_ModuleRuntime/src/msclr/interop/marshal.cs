@@ -26,12 +26,16 @@ namespace msclr.interop
         private unsafe sbyte* _ptr;
 
         /// <summary>
-        /// Calls FreeNativeMemory with _ptr whatever its value, and clears nothing afterwards, so a
-        /// second Dispose passes the same pointer again.
+        /// Calls FreeNativeMemory with _ptr when it is set, and clears it afterwards, so a
+        /// second Dispose frees nothing.
         /// </summary>
         private unsafe void FreeBuffer()
         {
-            Module.FreeNativeMemory((void*)_ptr);
+            if (_ptr != null)
+            {
+                Module.FreeNativeMemory((void*)_ptr);
+                _ptr = null;
+            }
             GC.KeepAlive(this);
         }
 
@@ -67,11 +71,12 @@ namespace msclr.interop
 
         private void FreeHandle()
         {
-            // The zero check covers the case where no buffer was ever allocated. _ip is not reset
+            // The zero check covers the case where no buffer was ever allocated. _ip is reset
             // afterwards.
             if (_ip != IntPtr.Zero)
             {
                 Marshal.FreeHGlobal(_ip);
+                _ip = IntPtr.Zero;
             }
             GC.KeepAlive(this);
         }
@@ -114,6 +119,7 @@ namespace msclr.interop
                     disposable.Dispose();
                 }
             }
+            _clean_up_list.Clear();
             GC.KeepAlive(this);
         }
 
