@@ -70,8 +70,9 @@ namespace VelroRen.Module.FilesTransfer.TransferMessageBox
             this.ShowInTaskbar = false;
             this.Topmost = true;
             // This is a static event, so the window stays referenced by SystemEvents for as long
-            // as the subscription exists.
-            SystemEvents.DisplaySettingsChanging += SystemEvents_DisplaySettingsChanging;
+            // as the subscription exists; it ends when the window closes.
+            SystemEvents.DisplaySettingsChanged += SystemEvents_DisplaySettingsChanged;
+            Closed += (s, e) => SystemEvents.DisplaySettingsChanged -= SystemEvents_DisplaySettingsChanged;
             InitCurrentSize(ScreenHelper.GetCurrentScale());
             _inOrOut = inOrOut;
             this.currentIndex = currentIndex;
@@ -103,7 +104,7 @@ namespace VelroRen.Module.FilesTransfer.TransferMessageBox
             }
         }
 
-        private void SystemEvents_DisplaySettingsChanging(object sender, EventArgs e)
+        private void SystemEvents_DisplaySettingsChanged(object sender, EventArgs e)
         {
             InitCurrentSize(ScreenHelper.GetCurrentDpiScaleByWidth());
         }
