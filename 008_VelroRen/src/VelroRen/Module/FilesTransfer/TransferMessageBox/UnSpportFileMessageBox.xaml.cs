@@ -20,11 +20,12 @@ namespace VelroRen.Module.FilesTransfer.TransferMessageBox
             {
                 this.FlowDirection = FlowDirection.RightToLeft;
             }
-            SystemEvents.DisplaySettingsChanging += SystemEvents_DisplaySettingsChanging;
+            SystemEvents.DisplaySettingsChanged += SystemEvents_DisplaySettingsChanged;
+            Closed += (s, e) => SystemEvents.DisplaySettingsChanged -= SystemEvents_DisplaySettingsChanged;
             this.InitCurrentSize(ScreenHelper.GetCurrentScale());
         }
 
-        private void SystemEvents_DisplaySettingsChanging(object sender, EventArgs e)
+        private void SystemEvents_DisplaySettingsChanged(object sender, EventArgs e)
         {
             InitCurrentSize(ScreenHelper.GetCurrentDpiScaleByWidth());
         }
