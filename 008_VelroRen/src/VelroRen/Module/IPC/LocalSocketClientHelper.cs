@@ -135,9 +135,14 @@ namespace VelroRen.Module.IPC
             {
                 try
                 {
-                    // ReadBytes can return fewer than 4 bytes at end of stream. That fails the
-                    // "CAST" check and the loop spins until Connected turns false.
+                    // ReadBytes returns fewer than 4 bytes at end of stream: the service closed its
+                    // end, so this side disconnects and the loop ends.
                     byte[] headerBytes = _reader.ReadBytes(4);
+                    if (headerBytes.Length < 4)
+                    {
+                        Disconnect();
+                        break;
+                    }
                     string header = Encoding.UTF8.GetString(headerBytes);
                     // Frames with any other header are dropped without their body being read.
                     if ("CAST".Equals(header))
