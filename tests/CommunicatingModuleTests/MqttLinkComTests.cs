@@ -47,6 +47,17 @@ namespace CommunicatingModuleTests
         private static MqttApplicationMessage Message(string topic, string json) =>
             new MqttApplicationMessageBuilder().WithTopic(Prefix + topic).WithPayload(json).Build();
 
+        private static string Post(string id) => "{\"id\":\"" + id + "\",\"method\":\"property.post\"}";
+
+        private static string PostReply(string id) => "{\"id\":\"" + id + "\",\"code\":0,\"method\":\"property.postReply\"}";
+
+        /// <summary>A post only resends while the link is connected: a plain send is repeated until it arrives.</summary>
+        private static Task<bool> LinkUp(Task linked) => RepeatUntil(linked, () =>
+        {
+            WeLinkMsg.PropertiesProperty("link", Post("link"));
+            return Task.CompletedTask;
+        });
+
         [Fact]
         public async Task PostIsResentUntilItsPostReplyArrives()
         {
@@ -75,21 +86,16 @@ namespace CommunicatingModuleTests
             });
             try
             {
-                // A post only resends while the link is connected: wait for a plain send to arrive first.
-                Assert.True(await RepeatUntil(linked.Task, () =>
-                {
-                    WeLinkMsg.PropertiesProperty("link", "{\"id\":\"link\",\"method\":\"property.post\"}");
-                    return Task.CompletedTask;
-                }));
+                Assert.True(await LinkUp(linked.Task));
 
-                WeLinkMsg.PropertiesProperty(postId, "{\"id\":\"" + postId + "\",\"method\":\"property.post\"}", true);
+                WeLinkMsg.PropertiesProperty(postId, Post(postId), true);
                 for (int i = 0; i < 40 && copies.Count < 3; i++)
                 {
                     await Task.Delay(100);
                 }
                 Assert.True(copies.Count >= 3, "first send and two resends, got " + copies.Count);
 
-                await peer.PublishAsync(Message("propertiesReply", "{\"id\":\"" + postId + "\",\"code\":0,\"method\":\"property.postReply\"}"), CancellationToken.None);
+                await peer.PublishAsync(Message("propertiesReply", PostReply(postId)), CancellationToken.None);
                 Assert.Same(replied.Task, await Task.WhenAny(replied.Task, Task.Delay(5000)));
                 int atReply = copies.Count;
                 await Task.Delay(3000);
@@ -99,6 +105,48 @@ namespace CommunicatingModuleTests
             finally
             {
                 MqttLinkCom.Instance.propertiesReplyMsgEvent -= handler;
+                await peer.DisconnectAsync(MqttClientDisconnectOptionsReason.NormalDisconnection);
+            }
+        }
+
+        [Fact]
+        public async Task PostReplyStopsOnlyTheResendOfItsOwnPost()
+        {
+            string first = Guid.NewGuid().ToString("N"), second = Guid.NewGuid().ToString("N");
+            var copies = new ConcurrentDictionary<string, int>();
+            var linked = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+            IMqttClient peer = await PeerAsync("properties", p =>
+            {
+                string id = p.Contains(first) ? first : p.Contains(second) ? second : null;
+                if (id == null)
+                {
+                    linked.TrySetResult(true);
+                }
+                else
+                {
+                    copies.AddOrUpdate(id, 1, (key, count) => count + 1);
+                }
+            });
+            try
+            {
+                Assert.True(await LinkUp(linked.Task));
+                WeLinkMsg.PropertiesProperty(first, Post(first), true);
+                WeLinkMsg.PropertiesProperty(second, Post(second), true);
+                for (int i = 0; i < 40 && (copies.GetOrAdd(first, 0) < 2 || copies.GetOrAdd(second, 0) < 2); i++)
+                {
+                    await Task.Delay(100);
+                }
+
+                await peer.PublishAsync(Message("propertiesReply", PostReply(second)), CancellationToken.None);
+                int firstAtReply = copies[first], secondAtReply = copies[second];
+                await Task.Delay(3000);
+                // One resend of the second may already have been under way when its reply came;
+                // the first, still unanswered, goes on being resent.
+                Assert.InRange(copies[second], secondAtReply, secondAtReply + 1);
+                Assert.True(copies[first] >= firstAtReply + 2, "the unanswered post is no longer resent");
+            }
+            finally
+            {
                 await peer.DisconnectAsync(MqttClientDisconnectOptionsReason.NormalDisconnection);
             }
         }
