@@ -31,6 +31,8 @@ namespace VelroRen.Module.FilesTransfer
 
         private static object FileCopyLock = new object();
 
+        private bool closeHandlerAdded;
+
         /// <summary>
         /// Like the desktop variant, this must be started on a thread with a synchronization
         /// context.
@@ -39,10 +41,15 @@ namespace VelroRen.Module.FilesTransfer
         {
             Task.Factory.StartNew(() =>
             {
-                fileTransferHandler.OnClose += () =>
+                // The close handler is added once, on the first transfer.
+                if (!closeHandlerAdded)
                 {
-                    OnClose?.Invoke();
-                };
+                    closeHandlerAdded = true;
+                    fileTransferHandler.OnClose += () =>
+                    {
+                        OnClose?.Invoke();
+                    };
+                }
                 string currStorageFolder = BasePath + "\\" + fileName + "\\";
                 fileTransferHandler.clearList();
                 // Existing contents are deleted before new items are queued, so the files from the
