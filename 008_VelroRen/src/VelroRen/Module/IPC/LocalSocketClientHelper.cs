@@ -154,7 +154,7 @@ namespace VelroRen.Module.IPC
                         // mid-frame.
                         switch (command)
                         {
-                            case 60017:
+                            case LocalSocketConstant.CMD_BACKUPMSG:
                                 Log.D("LocalSocketClientHelper receive CMD_BACKUPMSG");
                                 {
                                     string msg = _reader.ReadString();
@@ -162,7 +162,7 @@ namespace VelroRen.Module.IPC
                                     TccpLibHelper.Instance.SendBackupMsg(msg);
                                 }
                                 break;
-                            case 20001:
+                            case LocalSocketConstant.CMD_S2C_DISCONNECT:
                                 Log.D(
                                     "LocalSocketClientHelper receive CMD_S2C_DISCONNECT");
 
@@ -193,7 +193,7 @@ namespace VelroRen.Module.IPC
                                 Thread.Sleep(15);
                                 Disconnect();
                                 break;
-                            case 20002:
+                            case LocalSocketConstant.CMD_S2C_CAST:
                                 Log.D(
                                     "LocalSocketClientHelper receive CMD_S2C_CAST");
 
@@ -219,7 +219,7 @@ namespace VelroRen.Module.IPC
                                     PhoneWindowUtils.Instance.TccpLibConnect(App.SDK_PORT);
                                 });
                                 break;
-                            case 20005:
+                            case LocalSocketConstant.CMD_S2C_RECAST:
                                 Log.D(
                                     "LocalSocketClientHelper receive CMD_S2C_RECAST");
 
@@ -236,7 +236,7 @@ namespace VelroRen.Module.IPC
                                     PhoneWindowUtils.Instance.OpenMainScreen();
                                 });
                                 break;
-                            case 20007:
+                            case LocalSocketConstant.CMD_S2C_CLOSECASTWINDOW:
                                 Log.D(
                                      "LocalSocketClientHelper receive CMD_S2C_CLOSECASTWINDOW");
                                 App.Current.Dispatcher.Invoke(() =>
@@ -257,13 +257,13 @@ namespace VelroRen.Module.IPC
                                         "key_event");
                                 });
                                 break;
-                            case 20003:
+                            case LocalSocketConstant.CMD_S2C_CANCEL_FILE_TRANSFER_IN:
                                 Log.D(
                                     "LocalSocketClientHelper receive CMD_S2C_CANCEL_FILE_TRANSFER_IN");
 
                                 FileTransferInHelper.Instance.CancelFileTransfer();
                                 break;
-                            case 20004:
+                            case LocalSocketConstant.CMD_S2C_CANCEL_FILE_TRANSFER_OUT:
                                 Log.D(
                                     "LocalSocketClientHelper receive CMD_S2C_CANCEL_FILE_TRANSFER_OUT");
 
@@ -276,7 +276,7 @@ namespace VelroRen.Module.IPC
 
                                 FileTransferOutHelper.Instance.CancelFileTransfer();
                                 break;
-                            case 10019:
+                            case LocalSocketConstant.CMD_S2C_USERNAME:
                                 App.UserName = _reader.ReadString();
                                 Log.D("用户名" + App.UserName);
                                 bool disPlayLock = _reader.ReadBoolean();
@@ -293,35 +293,35 @@ namespace VelroRen.Module.IPC
                                     App.isDisPlayLock = 1;
                                 }
                                 break;
-                            case 60001:
+                            case LocalSocketConstant.CMD_S2C_DISPLAY_LOCK:
                                 Log.D("DISPLAY_LOCK");
                                 App.isDisPlayLock = _reader.ReadInt32();
                                 SocketOperations.Instance.SetSceenState(App.isDisPlayLock);
                                 break;
-                            case 60002:
+                            case LocalSocketConstant.CMD_S2C_DISPLAY_SECURE:
                                 SocketOperations.Instance.SetSecureState(_reader.ReadInt32());
                                 break;
-                            case 60003:
+                            case LocalSocketConstant.CMD_S2C_EX_ABILITY:
                                 // Replaces the ability list that GetAbility checks. Until this
                                 // frame arrives every ability query returns false.
                                 exAbilityModel = JsonUtil.Deserialize<TccpExAbilityModel>(_reader.ReadString());
                                 break;
-                            case 60004:
+                            case LocalSocketConstant.CMD_S2C_AP_STATE:
                                 App.isOpenAp = _reader.ReadBoolean();
                                 SocketOperations.Instance.SetOpenApResult(App.isOpenAp);
                                 break;
-                            case 60005:
+                            case LocalSocketConstant.CMD_S2C_SYN_CONNECT_TYPE:
                                 App.connectType = _reader.ReadInt32();
                                 Log.D("ConnectType {0}", App.connectType);
                                 break;
-                            case 60007:
+                            case LocalSocketConstant.CMD_S2C_GET_STARTSTATE:
                                 Log.D("receive CMD_S2C_GET_STARTSTATE");
                                 // Reports started when a remote P2P address has been set by a
                                 // start-cast frame. This throws if that address is null.
                                 bool flag = !App.P2P_REMOTE_IP.Equals("");
                                 SendStartState(flag);
                                 break;
-                            case 60016:
+                            case LocalSocketConstant.CMD_INVOKE_RESTART:
                                 // The restart request is echoed back with the same command code.
                                 SendServerRestart();
                                 break;
@@ -381,7 +381,7 @@ namespace VelroRen.Module.IPC
             if (_writer != null)
             {
                 _writer.Write(LocalSocketConstant.HEADER);
-                _writer.Write(10000);
+                _writer.Write(LocalSocketConstant.CMD_C2S_HELLO);
             }
         }
 
@@ -392,7 +392,7 @@ namespace VelroRen.Module.IPC
                 Log.D(
                     "LocalSocketClientHelper send CMD_C2S_STOREAGE");
                 _writer.Write(LocalSocketConstant.HEADER);
-                _writer.Write(10001);
+                _writer.Write(LocalSocketConstant.CMD_C2S_STOREAGE);
                 _writer.Write(usedSize);
                 _writer.Write(totalSize);
             }
@@ -404,7 +404,7 @@ namespace VelroRen.Module.IPC
             {
                 Log.D("LocalSocketClientHelper send CMD_INVOKE_RESTART");
                 _writer.Write(LocalSocketConstant.HEADER);
-                _writer.Write(60016);
+                _writer.Write(LocalSocketConstant.CMD_INVOKE_RESTART);
             }
         }
 
@@ -415,7 +415,7 @@ namespace VelroRen.Module.IPC
             if (_writer != null)
             {
                 _writer.Write(LocalSocketConstant.HEADER);
-                _writer.Write(10017);
+                _writer.Write(LocalSocketConstant.CMD_C2S_DISCONNECT_ACK);
             }
         }
 
@@ -426,7 +426,7 @@ namespace VelroRen.Module.IPC
             if (_writer != null)
             {
                 _writer.Write(LocalSocketConstant.HEADER);
-                _writer.Write(20006);
+                _writer.Write(LocalSocketConstant.CMD_C2S_DISCONNECT);
             }
         }
 
@@ -437,7 +437,7 @@ namespace VelroRen.Module.IPC
                 Log.D(
                     "LocalSocketClientHelper send CMD_C2S_FILE_TRANSFER_OUT_START");
                 _writer.Write(LocalSocketConstant.HEADER);
-                _writer.Write(10008);
+                _writer.Write(LocalSocketConstant.CMD_C2S_FILE_TRANSFER_OUT_START);
                 _writer.Write(totalCount);
             }
         }
@@ -451,7 +451,7 @@ namespace VelroRen.Module.IPC
                     Log.D(
                        "LocalSocketClientHelper send CMD_C2S_FILE_TRANSFER_OUT_FINISH");
                     _writer.Write(LocalSocketConstant.HEADER);
-                    _writer.Write(10009);
+                    _writer.Write(LocalSocketConstant.CMD_C2S_FILE_TRANSFER_OUT_FINISH);
                 }
             }
             catch (Exception e)
@@ -467,7 +467,7 @@ namespace VelroRen.Module.IPC
                 Log.D(
                     "LocalSocketClientHelper send CMD_C2S_FILE_TRANSFER_OUT_NEW_ROUND");
                 _writer.Write(LocalSocketConstant.HEADER);
-                _writer.Write(10010);
+                _writer.Write(LocalSocketConstant.CMD_C2S_FILE_TRANSFER_OUT_NEW_ROUND);
             }
         }
 
@@ -478,7 +478,7 @@ namespace VelroRen.Module.IPC
                 Log.D(
                     "LocalSocketClientHelper send CMD_C2S_FILE_TRANSFER_OUT_PROGRESS");
                 _writer.Write(LocalSocketConstant.HEADER);
-                _writer.Write(10011);
+                _writer.Write(LocalSocketConstant.CMD_C2S_FILE_TRANSFER_OUT_PROGRESS);
                 _writer.Write(progress);
             }
         }
@@ -490,7 +490,7 @@ namespace VelroRen.Module.IPC
                 Log.D(
                     "LocalSocketClientHelper send CMD_C2S_FILE_TRANSFER_OUT_ADD_NEW_TASK");
                 _writer.Write(LocalSocketConstant.HEADER);
-                _writer.Write(10012);
+                _writer.Write(LocalSocketConstant.CMD_C2S_FILE_TRANSFER_OUT_ADD_NEW_TASK);
                 _writer.Write(totalCount);
             }
         }
@@ -502,7 +502,7 @@ namespace VelroRen.Module.IPC
                 Log.D(
                     "LocalSocketClientHelper send CMD_C2S_FILE_TRANSFER_IN_START");
                 _writer.Write(LocalSocketConstant.HEADER);
-                _writer.Write(10003);
+                _writer.Write(LocalSocketConstant.CMD_C2S_FILE_TRANSFER_IN_START);
                 _writer.Write(totalCount);
             }
         }
@@ -516,7 +516,7 @@ namespace VelroRen.Module.IPC
                     Log.D(
                       "LocalSocketClientHelper send CMD_C2S_FILE_TRANSFER_IN_FINISH");
                     _writer.Write(LocalSocketConstant.HEADER);
-                    _writer.Write(10004);
+                    _writer.Write(LocalSocketConstant.CMD_C2S_FILE_TRANSFER_IN_FINISH);
                 }
             }
             catch (Exception e)
@@ -532,7 +532,7 @@ namespace VelroRen.Module.IPC
                 Log.D(
                    "LocalSocketClientHelper send CMD_C2S_FILE_TRANSFER_IN_NEW_ROUND");
                 _writer.Write(LocalSocketConstant.HEADER);
-                _writer.Write(10005);
+                _writer.Write(LocalSocketConstant.CMD_C2S_FILE_TRANSFER_IN_NEW_ROUND);
             }
         }
 
@@ -543,7 +543,7 @@ namespace VelroRen.Module.IPC
                 Log.D(
                     "LocalSocketClientHelper send CMD_C2S_FILE_TRANSFER_IN_PROGRESS");
                 _writer.Write(LocalSocketConstant.HEADER);
-                _writer.Write(10006);
+                _writer.Write(LocalSocketConstant.CMD_C2S_FILE_TRANSFER_IN_PROGRESS);
                 _writer.Write(progress);
             }
         }
@@ -555,7 +555,7 @@ namespace VelroRen.Module.IPC
                 Log.D(
                     "LocalSocketClientHelper send CMD_C2S_FILE_TRANSFER_IN_ADD_NEW_TASK");
                 _writer.Write(LocalSocketConstant.HEADER);
-                _writer.Write(10007);
+                _writer.Write(LocalSocketConstant.CMD_C2S_FILE_TRANSFER_IN_ADD_NEW_TASK);
                 _writer.Write(totalCount);
             }
         }
@@ -566,7 +566,7 @@ namespace VelroRen.Module.IPC
             {
                 Log.D("LocalSocketClientHelper send CMD_C2S_AP_SSID");
                 _writer.Write(LocalSocketConstant.HEADER);
-                _writer.Write(10013);
+                _writer.Write(LocalSocketConstant.CMD_C2S_AP_SSID);
                 _writer.Write(ssid);
                 _writer.Write(pwd);
             }
@@ -578,7 +578,7 @@ namespace VelroRen.Module.IPC
             {
                 Log.D("LocalSocketClientHelper send CMD_C2S_FILE_TRANSFER_UNSUPPORTED");
                 _writer.Write(LocalSocketConstant.HEADER);
-                _writer.Write(10014);
+                _writer.Write(LocalSocketConstant.CMD_C2S_FILE_TRANSFER_UNSUPPORTED);
             }
         }
 
@@ -590,12 +590,12 @@ namespace VelroRen.Module.IPC
                 if (isOpen)
                 {
                     Log.D("LocalSocketClientHelper send CMD_C2S_AP_OPEN");
-                    _writer.Write(10015);
+                    _writer.Write(LocalSocketConstant.CMD_C2S_AP_OPEN);
                 }
                 else
                 {
                     Log.D("LocalSocketClientHelper send CMD_C2S_AP_CLOSE");
-                    _writer.Write(10016);
+                    _writer.Write(LocalSocketConstant.CMD_C2S_AP_CLOSE);
                 }
             }
         }
@@ -613,7 +613,7 @@ namespace VelroRen.Module.IPC
                 {
                     Log.D("LocalSocketClientHelper send CMD_C2S_NOTIFY_IS_CASTING:{0}", isCasting);
                     _writer.Write(LocalSocketConstant.HEADER);
-                    _writer.Write(10018);
+                    _writer.Write(LocalSocketConstant.CMD_C2S_NOTIFY_IS_CASTING);
                     _writer.Write(isCasting);
                 }
             }
@@ -633,7 +633,7 @@ namespace VelroRen.Module.IPC
                 {
                     Log.D("LocalSocketClientHelper send CMD_C2S_GET_STARTSTATE_ACK:{0}", isStarting);
                     _writer.Write(LocalSocketConstant.HEADER);
-                    _writer.Write(10020);
+                    _writer.Write(LocalSocketConstant.CMD_C2S_GET_STARTSTATE_ACK);
                     _writer.Write(isStarting);
                 }
             }
@@ -648,7 +648,7 @@ namespace VelroRen.Module.IPC
             if (_writer != null)
             {
                 _writer.Write(LocalSocketConstant.HEADER);
-                _writer.Write(60006);
+                _writer.Write(LocalSocketConstant.CMD_S2C_NOTIFICATION_MESSAGE);
                 _writer.Write(title);
                 _writer.Write(content);
                 _writer.Write(sound);
@@ -685,7 +685,7 @@ namespace VelroRen.Module.IPC
             if (_writer != null)
             {
                 _writer.Write(LocalSocketConstant.HEADER);
-                _writer.Write(60017);
+                _writer.Write(LocalSocketConstant.CMD_BACKUPMSG);
                 _writer.Write(msg);
             }
         }
