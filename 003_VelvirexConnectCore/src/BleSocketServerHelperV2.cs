@@ -226,37 +226,37 @@ namespace Velvirex.ConnectCore
                 { 
                     switch (serviceModel.Type)
                     {
-                        case 20001:
+                        case IPCSocketConstant.CMD_C2S_STARTBLE:
                             Log.D("receive CMD_C2S_STARTBLE");
                             NFBDHelper.Instance.StartScan();
                             break;
-                        case 20002:
+                        case IPCSocketConstant.CMD_C2S_STOPEBLE:
                             Log.D("receive CMD_C2S_STOPEBLE");
                             NFBDHelper.Instance.StopScan();
                             break;
-                        case 20003:
+                        case IPCSocketConstant.CMD_C2S_START_ADVERTISMENT:
                             Log.D("receive CMD_C2S_START_ADVERTISMENT");
                             NFBDHelper.Instance.StartAdvertisment();
                             break;
-                        case 20004:
+                        case IPCSocketConstant.CMD_C2S_STOP_ADVERTISMENT:
                             Log.D("receive CMD_C2S_STOP_ADVERTISMENT");
                             NFBDHelper.Instance.StopAdvertisment();
                             break;
-                        case 10000:
+                        case IPCSocketConstant.CMD_C2S_HELLO:
                             var fromData = Convert.ToInt32(serviceModel.Data);
                             Log.D("receive CMD_C2S_HELLO {0}", fromData);
                             // Hello carries a code in Data; 40001 to 40003 are each answered with
                             // the matching 41001 to 41003 response, broadcast to all clients.
                             switch (fromData)
                             {
-                                case 40001:
-                                    ClientSendMsg(SendConnectConfirmResponse(41001));
+                                case IPCSocketConstant.CMD_C2S_BLE_ACCEPT:
+                                    ClientSendMsg(SendConnectConfirmResponse(IPCSocketConstant.CMD_C2S_CONFIRM_BLE_ACCEPT));
                                     break;
-                                case 40002:
-                                    ClientSendMsg(SendConnectConfirmResponse(41002));
+                                case IPCSocketConstant.CMD_C2S_NFC_ACCEPT:
+                                    ClientSendMsg(SendConnectConfirmResponse(IPCSocketConstant.CMD_C2S_CONFIRM_NFC_ACCEPT));
                                     break;
-                                case 40003:
-                                    ClientSendMsg(SendConnectConfirmResponse(41003));
+                                case IPCSocketConstant.CMD_C2S_USB_ACCEPT:
+                                    ClientSendMsg(SendConnectConfirmResponse(IPCSocketConstant.CMD_C2S_CONFIRM_USB_ACCEPT));
                                     break;
                                 default:
                                     System.Threading.Thread.Sleep(200);
@@ -264,47 +264,47 @@ namespace Velvirex.ConnectCore
                                     break;
                             }
                             break;
-                        case 50001:
+                        case IPCSocketConstant.CMD_C2S_TARGETDEVICE:
                             Log.D("receive CMD_C2S_TARGETDEVICE");
                             // Data arrives as an untyped JSON value, so it is serialised again and
                             // deserialised into the target type.
                             var targetAddress = JsonUtil.Deserialize<byte[]>(JsonUtil.Serialize(serviceModel.Data));
                             NFBDHelper.Instance.SelectTargetDeviceAddress(targetAddress);
                             break;
-                        case 50101:
+                        case IPCSocketConstant.CMD_C2S_REQUESTAGREE:
                             Log.D("receive CMD_C2S_REQUESTAGREE");
                             var phoneSearch = JsonUtil.Deserialize<PhoneSearched>(JsonUtil.Serialize(serviceModel.Data));
                             NFBDHelper.Instance.PhoneConnectRequestArgee(phoneSearch);
                             break;
-                        case 50102:
+                        case IPCSocketConstant.CMD_C2S_REQUESTREJECT:
                             Log.D("receive CMD_C2S_REQUESTREJECT");
                             var connetRejectPN = JsonUtil.Deserialize<PhoneSearched>(JsonUtil.Serialize(serviceModel.Data));
                             NFBDHelper.Instance.PhoneConnectRequestReject(connetRejectPN);
                             break;
-                        case 50011:
+                        case IPCSocketConstant.CMD_C2S_USB_REQUESTAGREE:
                             Log.D("receive CMD_C2S_USB_REQUESTAGREE");
                             TccpClientHelper.Instance.SendConnectConfirmResponse(true);
                             break;
-                        case 50012:
+                        case IPCSocketConstant.CMD_C2S_USB_REQUESTREJECT:
                             Log.D("receive CMD_C2S_USB_REQUESTREJECT");
                             TccpClientHelper.Instance.SendConnectConfirmResponse(false);
                             break;
-                        case 50201:
+                        case IPCSocketConstant.CMD_C2S_TARGETDEVICE_0003:
                             Log.D("receive CMD_C2S_TARGETDEVICE_0003");
                             var node3 = JsonUtil.Deserialize<byte>(JsonUtil.Serialize(serviceModel.Data));
                             NFBDHelper.Instance.Write0003(node3);
                             break;
-                        case 50202:
+                        case IPCSocketConstant.CMD_C2S_TARGETDEVICE_0002:
                             Log.D("receive CMD_C2S_TARGETDEVICE_0002");
                             var node2 = JsonUtil.Deserialize<byte>(JsonUtil.Serialize(serviceModel.Data));
                             NFBDHelper.Instance.Write0002(node2);
                             break;
-                        case 50013:
+                        case IPCSocketConstant.CMD_C2S_NFC_WIRECTNFC:
                             Log.D("receive CMD_C2S_NFC_WIRECTNFC");
                             var nfcSendmsg = JsonUtil.Deserialize<byte>(JsonUtil.Serialize(serviceModel.Data));
                             NFC.NFCTPHelper.Instance.NfcMsgGoChannelInject(nfcSendmsg);
                             break;
-                        case 50203:
+                        case IPCSocketConstant.CMD_C2S_P2PABORT_RESETBLE:
                             Log.D("receive CMD_C2S_P2PABORT_RESETBLE");
                             NFBDHelper.Instance.P2perrorReposToRejectPhone();
                             break;
@@ -340,7 +340,7 @@ namespace Velvirex.ConnectCore
 
         public void SendHello(int data = 0)
         {
-            var sendModel = new BleScoketModel() { Type = 10000, Data = data };
+            var sendModel = new BleScoketModel() { Type = IPCSocketConstant.CMD_C2S_HELLO, Data = data };
             var sendMsg = JsonUtil.Serialize(sendModel);
             ClientSendMsg(sendMsg);
         }
