@@ -1,99 +1,136 @@
+using System;
 using System.Runtime.InteropServices;
 
 /// <summary>
-/// Delegate types that native code invokes. Their signatures must match the native callback
-/// signatures exactly, or arguments arrive garbled.
+/// Wraps the screen event listener that Module holds. The constructor registers that shared
+/// listener, so the Set methods below have to update it rather than a per-instance object.
 /// </summary>
-public delegate void OnAdClipboardContentEventCallback(string content);
+public class ExtendScreenLib : IDisposable
+{
+    /// <summary>
+    /// Each callback is also kept in a field so the delegate stays reachable from managed code
+    /// while native code holds a pointer to it. Without the field the GC could collect it and a
+    /// later native call would jump into freed memory.
+    /// </summary>
+    private OnScreenDisconnectListener onScreenDisconnectCallback;
+    private OnScreenExtendModeChangeListener onScreenExtendModeChangeCallback;
+    private OnCreateScreenCallback createScreenCallback;
+    private OnResetScreenCallback resetScreenCallback;
+    private OnDestroyScreenCallback destroyScreenCallback;
+    private OnRotationScreenCallback rotationScreenCallback;
+    private OnPauseScreenCallback pauseScreenCallback;
+    private OnResumeScreenCallback resumeScreenCallback;
 
-public delegate void OnAudioPlayCallback(short port);
+    public unsafe ExtendScreenLib()
+    {
+        Module.RegisterEventListener((ScreenEventListener*)Module.screenListener);
+        // Keeps this instance alive until the native registration call has returned.
+        GC.KeepAlive(this);
+    }
 
-public delegate void OnCloseApRequestCallback();
+    public unsafe void SetOnScreenDisconnectCallback(OnScreenDisconnectListener cb)
+    {
+        onScreenDisconnectCallback = cb;
+        Module.SetScreenDisconnectListener(Module.screenListener, cb);
+        GC.KeepAlive(this);
+    }
 
-public delegate void OnCreateScreenCallback(int result, long id, long ctx);
+    public unsafe void SetOnScreenExtendModeCallback(OnScreenExtendModeChangeListener cb)
+    {
+        onScreenExtendModeChangeCallback = cb;
+        Module.SetExtendScreenModeListener(Module.screenListener, cb);
+        GC.KeepAlive(this);
+    }
 
-public delegate void OnDestroyScreenCallback(int result, long ctx);
+    public unsafe void SetPauseScreenCallback(OnPauseScreenCallback cb)
+    {
+        pauseScreenCallback = cb;
+        Module.SetPauseScreenListener(Module.screenListener, cb);
+        GC.KeepAlive(this);
+    }
 
-public delegate void OnDragEventCallback(string dragInfo, string packageName);
+    public unsafe void SetResumeScreenCallback(OnResumeScreenCallback cb)
+    {
+        resumeScreenCallback = cb;
+        Module.SetResumeScreenListener(Module.screenListener, cb);
+        GC.KeepAlive(this);
+    }
 
-public delegate void OnFileTransferCancelCallback(int type);
+    public unsafe void SetRotationScreenCallback(OnRotationScreenCallback cb)
+    {
+        rotationScreenCallback = cb;
+        Module.SetRotationScreenListener(Module.screenListener, cb);
+        GC.KeepAlive(this);
+    }
 
-public delegate void OnGetCastWindowCountCallback(int count);
+    public unsafe void SetDestroyScreenCallback(OnDestroyScreenCallback cb)
+    {
+        destroyScreenCallback = cb;
+        Module.SetDestroyScreenListener(Module.screenListener, cb);
+        GC.KeepAlive(this);
+    }
 
-public delegate void OnGetStorageSizeCallback(long usedSize, long totalSize);
+    public unsafe void SetCreateScreenCallback(OnCreateScreenCallback cb)
+    {
+        createScreenCallback = cb;
+        Module.SetCreateScreenListener(Module.screenListener, cb);
+        GC.KeepAlive(this);
+    }
 
-public delegate void OnInitFileTransferCallback();
+    public unsafe void SetResetScreenCallback(OnResetScreenCallback cb)
+    {
+        resetScreenCallback = cb;
+        Module.SetResetScreenListener(Module.screenListener, cb);
+        GC.KeepAlive(this);
+    }
 
-public delegate void OnMsgNotifyCallback(long id, string title, string message, long time);
+    public void CreateScreenProxy(int width, int height, int fps, long quality, [MarshalAs(UnmanagedType.U1)] bool isFirstUse, long ctx, [MarshalAs(UnmanagedType.U1)] bool isExtendMode)
+    {
+        Module.CreateScreen(width, height, fps, quality, isFirstUse, ctx, isExtendMode);
+        GC.KeepAlive(this);
+    }
 
-public delegate void OnNavModeChangeCallback(int navMode);
+    public void ResetScreenConfigProxy(long id, int width, int height, int fps, long quality, [MarshalAs(UnmanagedType.U1)] bool isFirstUse, long ctx, [MarshalAs(UnmanagedType.U1)] bool isExtendMode)
+    {
+        Module.ResetScreenConfig(id, width, height, fps, quality, isFirstUse, ctx, isExtendMode);
+        GC.KeepAlive(this);
+    }
 
-public delegate void OnOpenApResultCallback(string ssid, string password, string bssid, int status);
+    public void DestroyScreenProxy(long id, long ctx)
+    {
+        Module.DestroyScreen(id, ctx);
+        GC.KeepAlive(this);
+    }
 
-public delegate void OnPauseScreenCallback(int result, long ctx);
+    public void RotationScreenProxy(long id, int facing, long ctx)
+    {
+        Module.RotationScreen(id, facing, ctx);
+        GC.KeepAlive(this);
+    }
 
-public delegate void OnQueryApInfoResponseCallback(string ssid, string password, string bssid, int status);
+    public void PauseScreenProxy(long id, long ctx)
+    {
+        Module.PauseScreen(id, ctx);
+        GC.KeepAlive(this);
+    }
 
-public delegate void OnReceiveFailCallback(string path, int reason);
+    public void ResumeScreenProxy(long id, long ctx)
+    {
+        Module.ResumeScreen(id, ctx);
+        GC.KeepAlive(this);
+    }
 
-public delegate void OnReceiveFileCallback(int transportMode, string path, long fileSize, string packageName, string id);
+    /// <summary>
+    /// Frees nothing. The listener registered in the constructor is not unregistered here.
+    /// </summary>
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+    {
+    }
 
-public delegate void OnReceiveFileFinishCallback();
-
-public delegate void OnReceiveProgressCallback(string fileId, string sendPath, string name, int progress, int type);
-
-public delegate void OnReceiveSingleSuccessCallback(string path, int type);
-
-public delegate void OnRequestDestroyScreenCallback(int id);
-
-/// <summary>
-/// Carries the resolution, orientation, fps, quality and extend mode the phone asks for. The values
-/// are passed through without any checks here.
-/// </summary>
-public delegate void OnRequestExtendedScreenCallback(int resolutionWidth, int resolutionHeight, int orientation, int resolutionFps, int qualityMode, int extendMode);
-
-public delegate void OnRequestResetScreenCallback();
-
-public delegate void OnRequestRotateScreenCallback(int id, int orientation);
-
-public delegate void OnRequestToggleScreenCallback(int id, int status, int reason);
-
-public delegate void OnResetScreenCallback(int result, long ctx);
-
-public delegate void OnResumeScreenCallback(int result, long ctx);
-
-public delegate void OnRotateScreenCallback(int id, int orientation, int rotationWindow);
-
-public delegate void OnRotationScreenCallback(int result, long ctx);
-
-public delegate void OnRunningContentChangedCallback(int port, string appName, string packageName, string iconBase64, [MarshalAs(UnmanagedType.U1)] bool canReparent, int appType);
-
-public delegate void OnSceneChangeCallback(int id, int scene);
-
-public delegate void OnScreenDisconnectListener(long id);
-
-public delegate void OnScreenExtendModeChangeListener([MarshalAs(UnmanagedType.U1)] bool isExtendMode);
-
-public delegate void OnSendFailCallback(string path, int reason);
-
-public delegate void OnSendFileFinishCallback();
-
-public delegate void OnSendFileProgressCallback(string name, int progress, int type);
-
-public delegate void OnSendSingleSuccessCallback(string path, int type);
-
-public delegate void OnStopPlayCallback(int port);
-
-public delegate void OnTccpConnectFailCallback();
-
-public delegate void OnTccpConnectSuccessCallback();
-
-public delegate void OnTccpSyncBackupMsgCallback(string info);
-
-public delegate void OnTearDownCallback();
-
-public delegate void OnToggleDisplayStatusCallback(int reason, int displayId, int isPause);
-
-public delegate void OnVideoConfigChangeCallback(int wPort, int width, int height);
-
-public delegate void OnVideoPreviewCallback(short port, short eventPort, short width, short height, short type, short rotation, string extra, short currentNavMode);
+    public void Dispose()
+    {
+        Dispose(true);
+        GC.SuppressFinalize(this);
+        GC.KeepAlive(this);
+    }
+}
