@@ -1125,7 +1125,7 @@ namespace Velvirex.ConnectCore
         /// whether or not the ack arrived, so callers must check receivedRestartResponse
         /// themselves.
         /// </summary>
-        private void WaitForReceivedRestartResponseAsync()
+        private void WaitForReceivedRestartResponse()
         {
             var stopwatch = Stopwatch.StartNew();
             while (!receivedRestartResponse)
@@ -1152,7 +1152,7 @@ namespace Velvirex.ConnectCore
                     _writer.Write(LocalSocketConstant.HEADER);
                     _writer.Write((int)SocketCode.CMD_INVOKE_RESTART);
                 }
-                WaitForReceivedRestartResponseAsync();
+                WaitForReceivedRestartResponse();
             }
         }
 

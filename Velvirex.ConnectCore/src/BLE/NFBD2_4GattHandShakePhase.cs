@@ -70,7 +70,7 @@ namespace Velvirex.ConnectCore.BLE
             }
         }
 
-        public void StopGattAdvertisementAsync()
+        public void StopGattAdvertisement()
         {
             Log.DBle("NFBD2_4GattHandShakePhase StopGattAdvertisement");
             _serviceProvider?.StopAdvertising();

@@ -87,7 +87,7 @@ namespace Velvirex.ConnectCore.BLE
         public override void StopAdvertisement()
         {
             Log.DBle("NFBD2_4InterfaceImpl StopAdvertisement");
-            this._gattHandShakePhase.StopGattAdvertisementAsync();
+            this._gattHandShakePhase.StopGattAdvertisement();
         }
 
         public override void PhoneConnectRequestArgee(PhoneSearched phoneSearched)

@@ -337,21 +337,21 @@ namespace Velvirex.ConnectCore.P2PConnect
         {
             Log.DP2p("NFBDP2pConnectPhase ConnectionListener_ConnectionRequested");
             WiFiDirectConnectionRequest connectionRequest = args.GetConnectionRequest();
-            if (!HandleConnectionRequestAsync(connectionRequest))
+            if (!HandleConnectionRequest(connectionRequest))
             {
                 Log.EP2p("NFBDP2pConnectPhase connection request failed");
                 connectionRequest.Dispose();
             }
         }
 
-        private bool HandleConnectionRequestAsync(WiFiDirectConnectionRequest connectionRequest)
+        private bool HandleConnectionRequest(WiFiDirectConnectionRequest connectionRequest)
         {
             string deviceName = connectionRequest.DeviceInformation.Name;
-            Log.DP2p("NFBDP2pConnectPhase HandleConnectionRequestAsync name:{0}", deviceName);
+            Log.DP2p("NFBDP2pConnectPhase HandleConnectionRequest name:{0}", deviceName);
             WiFiDirectDevice wfdDevice = null;
             try
             {
-                Log.DP2p("NFBDP2pConnectPhase HandleConnectionRequestAsync threadId:{0}", System.Threading.Thread.CurrentThread.ManagedThreadId);
+                Log.DP2p("NFBDP2pConnectPhase HandleConnectionRequest threadId:{0}", System.Threading.Thread.CurrentThread.ManagedThreadId);
                 // Blocks the event thread until the device is resolved, so the method is
                 // synchronous in spite of its name.
                 wfdDevice = WiFiDirectDevice.FromIdAsync(connectionRequest.DeviceInformation.Id).GetAwaiter().GetResult();
