@@ -90,8 +90,8 @@ namespace VelroRen.Module.FilesTransfer.TransferMessageBox
 
             string template = App.CurrentApp.LanguageManager.GetLangString("CopyMessage");
             bool countFirst = template.IndexOf("{1}") < template.IndexOf("{0}");
-            Inline first = countFirst ? (Inline)r2 : new Run(Phonename.ToString());
-            Inline second = countFirst ? (Inline)new Run(Phonename.ToString()) : r2;
+            Inline first = countFirst ? (Inline)r2 : new Run(Phonename);
+            Inline second = countFirst ? (Inline)new Run(Phonename) : r2;
 
             msgBox.Message.Inlines.Add(substr[0].ToString());
             msgBox.Message.Inlines.Add(first);
@@ -126,8 +126,8 @@ namespace VelroRen.Module.FilesTransfer.TransferMessageBox
 
             string template = App.CurrentApp.LanguageManager.GetLangString("CopyMessage");
             bool countFirst = template.IndexOf("{1}") < template.IndexOf("{0}");
-            Inline first = countFirst ? (Inline)r2 : new Run(Phonename.ToString());
-            Inline second = countFirst ? (Inline)new Run(Phonename.ToString()) : r2;
+            Inline first = countFirst ? (Inline)r2 : new Run(Phonename);
+            Inline second = countFirst ? (Inline)new Run(Phonename) : r2;
 
             msgBox.Message.Inlines.Add(substr[0].ToString());
             msgBox.Message.Inlines.Add(first);
