@@ -22,6 +22,7 @@ namespace Velvirex.Helper.TCCP.Mirror
             _frameQueue = frameQueue;
             videoPlay = new VideoPlay(videoCallback);
             decodeThread = new Thread(run);
+            decodeThread.IsBackground = true;
         }
 
         public void start()
@@ -31,29 +32,36 @@ namespace Velvirex.Helper.TCCP.Mirror
 
         public void run()
         {
-            while (isPlaying)
+            try
             {
-                H264Frame frame = _frameQueue.FrameDequeue();
-                if (frame == null)
+                while (isPlaying)
                 {
-                    Thread.Sleep(1);//1ms
-                    continue;
+                    H264Frame frame = _frameQueue.FrameDequeue();
+                    if (frame == null)
+                    {
+                        Thread.Sleep(1);//1ms
+                        continue;
+                    }
+                    switch (frame.type)
+                    {
+                        case H264Frame.SPSPPS:
+                            byte[] sbuffer = new byte[frame.pps.Length + frame.sps.Length];
+                            Array.Copy(frame.sps, 0, sbuffer, 0, frame.sps.Length);
+                            Array.Copy(frame.pps, 0, sbuffer, frame.sps.Length, frame.pps.Length);
+                            videoPlay.decodeH264(sbuffer);
+                            break;
+                        case H264Frame.KEY_FRAME:
+                        case H264Frame.NORMAL_FRAME:
+                            videoPlay.decodeH264(frame.bytes);
+                            break;
+                        default:
+                            break;
+                    }
                 }
-                switch (frame.type)
-                {
-                    case H264Frame.SPSPPS:
-                        byte[] sbuffer = new byte[frame.pps.Length + frame.sps.Length];
-                        Array.Copy(frame.sps, 0, sbuffer, 0, frame.sps.Length);
-                        Array.Copy(frame.pps, 0, sbuffer, frame.sps.Length, frame.pps.Length);
-                        videoPlay.decodeH264(sbuffer);
-                        break;
-                    case H264Frame.KEY_FRAME:
-                    case H264Frame.NORMAL_FRAME:
-                        videoPlay.decodeH264(frame.bytes);
-                        break;
-                    default:
-                        break;
-                }
+            }
+            catch (ThreadInterruptedException)
+            {
+                // shutdown interrupts the wait for the next frame.
             }
         }
 

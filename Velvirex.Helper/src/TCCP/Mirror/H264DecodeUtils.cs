@@ -68,6 +68,8 @@ namespace Velvirex.Helper.TCCP.Mirror
             int naluType = frame[4] & 0x1F;
             if (naluType == SPS)
             {
+                // An SPS in a buffer of its own is kept until its PPS comes.
+                mSps = frame;
                 //传入sps和pps信息
                 //查找下一个起始码
                 for (int i = 5; i < frame.Length - 4; i++)
@@ -99,6 +101,15 @@ namespace Velvirex.Helper.TCCP.Mirror
                         }
                     }
                 }
+            }
+            else if (naluType == PPS && mSps != null)
+            {
+                mPps = frame;
+                mListener.onSpsPps(mSps, mPps);
+            }
+            else if (naluType == IDR)
+            {
+                mListener.onVideo(frame, H264Frame.KEY_FRAME);
             }
             else if (naluType == NonIDR)
             {

@@ -34,6 +34,7 @@ namespace Velvirex.Helper.TCCP.Mirror
             {
                 mQueue = queue;
                 scanThread = new Thread(run);
+                scanThread.IsBackground = true;
             }
 
             public void start()
