@@ -78,9 +78,17 @@ namespace Velvirex.ConnectCore.NFC
             }
             Helper.Log.D("WriteP2PChannel:{0}", BitConverter.ToString(channelByte));
 
-            result = WriteNfcEepromOffset((UInt32)i2c_index_goChannel, ArrToPtr(channelByte), 1);
-            result = WriteNfcEepromOffset((UInt32)i2c_index_goChannel + 1, ArrToPtr(channelByte) + 1, 1);
-            result = WriteNfcEepromOffset((UInt32)i2c_index_goChannel + 2, ArrToPtr(channelByte) + 2, 1);
+            GCHandle pinned = GCHandle.Alloc(channelByte, GCHandleType.Pinned);
+            try
+            {
+                result = WriteNfcEepromOffset((UInt32)i2c_index_goChannel, ArrToPtr(channelByte), 1);
+                result = WriteNfcEepromOffset((UInt32)i2c_index_goChannel + 1, ArrToPtr(channelByte) + 1, 1);
+                result = WriteNfcEepromOffset((UInt32)i2c_index_goChannel + 2, ArrToPtr(channelByte) + 2, 1);
+            }
+            finally
+            {
+                pinned.Free();
+            }
 
             return result;
         }
@@ -231,8 +239,16 @@ namespace Velvirex.ConnectCore.NFC
             pcBaseInfByte[index + 5 + fixedLen + variableLen] = 254;//当前结束地址
             pcBaseInfByte[index + 5 + fixedLen + variableLen + 1] = 0;//下一个结束地址
             Helper.Log.D("WritePCBaseInf:{0}", BitConverter.ToString(pcBaseInfByte));
-            WriteNfcEepromOffset(0, ArrToPtr(pcBaseInfByte), 255);
-            return WriteNfcEepromOffset(0, ArrToPtr(pcBaseInfByte), 255);
+            GCHandle pinned = GCHandle.Alloc(pcBaseInfByte, GCHandleType.Pinned);
+            try
+            {
+                WriteNfcEepromOffset(0, ArrToPtr(pcBaseInfByte), 255);
+                return WriteNfcEepromOffset(0, ArrToPtr(pcBaseInfByte), 255);
+            }
+            finally
+            {
+                pinned.Free();
+            }
         }
 
         private IntPtr ArrToPtr(byte[] array)
