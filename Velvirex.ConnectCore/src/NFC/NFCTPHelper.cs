@@ -257,6 +257,7 @@ namespace Velvirex.ConnectCore.NFC
         public void NfcTPStart()
         {
             thNFCHandlerRunFlag = true;
+            thNFCHandler = new Thread(NfcTPSolove);
             thNFCHandler.Start();
         }
 
