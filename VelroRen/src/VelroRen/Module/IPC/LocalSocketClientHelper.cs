@@ -121,9 +121,16 @@ namespace VelroRen.Module.IPC
         {
             int port = (int)obj;
             _tcpClient = new TcpClient();
-            // A failed connect throws here, outside the try, and ends this thread without starting
-            // the loop.
-            _tcpClient.Connect("127.0.0.1", port);
+            // A failed connect is logged and ends this thread without starting the loop.
+            try
+            {
+                _tcpClient.Connect("127.0.0.1", port);
+            }
+            catch (Exception ex)
+            {
+                Log.E("Connect Error {0}", ex);
+                return;
+            }
             _networkStream = _tcpClient.GetStream();
             _writer = new BinaryWriter(_networkStream);
             _reader = new BinaryReader(_networkStream);
