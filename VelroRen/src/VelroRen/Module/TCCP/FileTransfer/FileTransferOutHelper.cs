@@ -315,9 +315,19 @@ namespace VelroRen.Module.TCCP.FileTransfer
                 Log.D("已经没有下载任务");
                 Application.Current.Dispatcher.Invoke(() =>
                 {
-                    TransferMessageBoxHelper.Instance.Dismiss(IN_OR_OUT.OUT);
+                    // TransferStart runs on this thread too: a batch it queued while this waited
+                    // was added to the open dialog, and goes on instead of being dismissed.
+                    if (downLoadQueue.Count == 0)
+                    {
+                        TransferMessageBoxHelper.Instance.Dismiss(IN_OR_OUT.OUT);
+                        hasDownloadTask = false;// 所有下载任务都下载完成
+                    }
                 });
-                hasDownloadTask = false;// 所有下载任务都下载完成
+                if (hasDownloadTask)
+                {
+                    ExecuteNextTask();
+                    return;
+                }
 
                 // The folder is opened once per directory, with all of its new files selected
                 // together.
